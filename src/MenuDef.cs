@@ -1,0 +1,10 @@
+using PandaLib.Architechture.MVC;
+using PandaLib.Extensions;
+using UnityEngine;
+
+[System.Serializable]
+public class MenuDef
+{
+    public MenuType type;
+    public string resourcePath;
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using CyreVex.SDK;
+using CyreVex.Utilities;
+
+public class PopupUpdate : PopupItem {
+    public override MenuType GetMenuType()
+    {
+        return MenuType.POPUP_UPDATE;
+    }
+
+    public void OnClickUpdate()
+    {
+        TrackingManager.Instance.SendEvent("press_update_button", null);
+        Application.OpenURL("market://details?id=" + Application.identifier);
+    }
+}
