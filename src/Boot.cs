@@ -123,7 +123,7 @@ public class Boot : SingletonPersistent<Boot> {
         // Waits for the result so the online or offline branch below uses the right flag.
         yield return CyreVexSDK.CheckInternetConnected(gameInfo, isConnected => { 
             IsInternetConnected = isConnected;
-        }, visualCheck: false);
+        }, shouldLoop: false);
 
         // Check if player is premium
         SubscriptionMgr.Instance.Initialize();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
-using PandaLib.Extensions;
 using System;
 using UnityEngine.UI;
 

@@ -13,9 +13,11 @@ public class LocalNotificationGJ : ScriptableObject
 
     public void CancelNotification()
     {
+        Device.LocalNotifications.Cancel(AlertTitleID);
     }
 
     public void ScheduleNotification(DateTime time)
     {
+        Device.LocalNotifications.Schedule(AlertTitleID, Localization.GetTextWithID(AlertTitleID), Localization.GetTextWithID(AlertDescriptionID), time);
     }
 }

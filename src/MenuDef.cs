@@ -1,5 +1,3 @@
-using PandaLib.Architechture.MVC;
-using PandaLib.Extensions;
 using UnityEngine;
 
 [System.Serializable]

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CyreVex.Extensions;
 using CyreVex.Utilities;
 using System;
 

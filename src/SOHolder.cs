@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using CyreVex;
+using CyreVex.Utilities;
 
 /// <summary>
 /// A persistent holder for shared round and event assets, whose fields stay null until assigned in

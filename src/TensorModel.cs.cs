@@ -92,8 +92,8 @@ public class TensorModel : MonoBehaviour
         float[,] recurrent_tensor = runner.Run()[0].GetValue() as float[,];
 
         List<KeyValuePair<float, int>> result = new List<KeyValuePair<float, int>>();
-        // GetUpperBound returns the last index, so with < the final class is never considered.
-        for (int i = 0; i < recurrent_tensor.GetUpperBound(1); i++)
+        // GetUpperBound returns the last index, so <= takes every class, the final one included.
+        for (int i = 0; i <= recurrent_tensor.GetUpperBound(1); i++)
         {
             result.Add(new KeyValuePair<float, int>(recurrent_tensor[0, i], i));
         }

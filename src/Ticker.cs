@@ -66,7 +66,7 @@ public class Ticker : MonoBehaviour
 
 	private void Update()
 	{
-		if(InputWrapper.IsTouchOnScreen())
+		if(InputWrapper.IsTouchOnScreen(0))
 		{
 			// Touching each frame keeps the countdown from finishing while the player is still
 			// drawing.

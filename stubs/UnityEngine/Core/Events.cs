@@ -1,0 +1,42 @@
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent (runtime listeners; a copy made by Instantiate starts without them, as in the engine).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        readonly List<Delegate> m_Calls = new List<Delegate>();
+
+        protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
+
+        protected void RemoveCall(Delegate call)
+        {
+            int i = m_Calls.LastIndexOf(call);
+            if (i >= 0) m_Calls.RemoveAt(i);
+        }
+
+        // A snapshot, so a listener may add or remove listeners while the event runs.
+        protected Delegate[] Calls() { return m_Calls.ToArray(); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+        public void Invoke() { foreach (Delegate d in Calls()) ((UnityAction)d)(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.UI's Text: the string it shows.
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+    }
+}
