@@ -142,7 +142,6 @@ public static partial class Layout
             ("ProductsLoadedEvent", E<BasicEvent>("ProductsLoaded")), ("ProductObtainedEvent", E<StringEvent>("ProductObtained")),
             ("ShowLoadingEvent", E<BoolEvent>("ShowLoading")), ("ProductIds", new List<string> { "com.cyrevex.draw.story.vipsub" }));
         L.Listen<StringEventListener>(iap.gameObject, E<StringEvent>("BuyItemPressed"), iap, nameof(IAPHelper.OnBuyItem));
-        L.Listen<MenuTypeEventListener>(iap.gameObject, E<MenuTypeEvent>("MenuFocus"), iap, nameof(IAPHelper.Initialize), info); // the store is set up once a first screen shows
         var sync = L.Add<SyncDataManager>(L.Obj("SyncDataManager"), ("saveGameData", data), ("gameInfo", info), ("DataConflictEvent", E<BasicEvent>("DataConflict")));
         L.Listen<BasicEventListener>(sync.gameObject, E<BasicEvent>("LoginSuccess"), sync, nameof(SyncDataManager.OnFacebookLogin));
         L.Listen<BasicEventListener>(sync.gameObject, E<BasicEvent>("SynchronizeData"), sync, nameof(SyncDataManager.OnSynchronizationData));
@@ -155,7 +154,7 @@ public static partial class Layout
         L.Add<LineRenderersPool>(L.Obj("LineRenderersPool"));
 
         // --- UI: the canvas UIManager puts menus, popups and the overlay under ---
-        GameObject canvas = L.Obj("UICanvas");
+        GameObject canvas = L.Obj("Canvas");                                    // MenuLevel finds the canvas by this name
         L.Add<RectTransform>(canvas, ("sizeDelta", new Vector2(1080, 1920)));
         Transform menus = L.Child<RectTransform>(canvas, "Menus");
         Transform popups = L.Child<RectTransform>(canvas, "Popups");

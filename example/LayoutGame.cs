@@ -99,6 +99,8 @@ public static partial class Layout
         var tutorial = L.Add<Tutorial>(tutorialObj, ("roundInfo", round), ("TutorialPrefabs", new GameObject[] { tutorialTouch, null }),
             ("StartTutorialEvent", new BasicEvent[0]));
         L.Listen<MenuTypeEventListener>(tutorialObj, E<MenuTypeEvent>("MenuFocus"), tutorial, nameof(Tutorial.OnMenuFocus));
+        // the dialog waiting for its tap starts the tutorial's first step (the tap hint); the draw menu's focus the next
+        L.Listen<BasicEventListener>(tutorialObj, E<BasicEvent>("TextWaiting"), tutorial, nameof(Tutorial.OnStartNextStep));
 
         GameObject inGame = L.Obj("InGameCanvasHandler", canvas);
         GameObject canvasIG = L.Obj("CanvasIG", inGame);

@@ -370,6 +370,7 @@ public static class Menus
         L.Click(ib, inboxTab, "SetActive", true); L.Click(ib, giftTab, "SetActive", false);
         L.Click(ib, inbox, "SetActive", true); L.Click(ib, gift, "SetActive", false); L.Click(ib, p, "OnGetHeart");
         L.Click(ib, notify, "UpdateGiftNotification");
+        L.Listen<BasicEventListener>(Go(badge, "OnGiftsChanged"), Ev("GiftsChanged"), notify, "UpdateGiftNotification");   // the badge follows the kept gifts
         Reg(p, "POPUP_GIFT");
     }
 

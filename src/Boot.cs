@@ -132,6 +132,7 @@ public class Boot : SingletonPersistent<Boot> {
             ISMediation.Instance.TurnOffAds();
 
         ISMediation.Instance.Initialize(gameInfo.IronSourceAndroidKey);
+        IAPHelper.Instance.Initialize(gameInfo);
 
         while (UIManager.Instance.IsMenuInTransition() || !isDeviceLoaded) yield return null;
 
@@ -180,8 +181,8 @@ public class Boot : SingletonPersistent<Boot> {
         UIManager.Instance.StartCheckingEpisode(episode, () => { isEpisodeReady = true; });
 
         while (!isEpisodeReady) yield return null;
-        // The current menu must be a MenuLoading here, since the cast result is used directly.
-        yield return (UIManager.Instance.GetCurrentMenu() as MenuLoading).StartDownloadingAllAssets();
+        // The loading menu is found by type: the update popup, raised alongside the boot, may be on top of it.
+        yield return FindObjectOfType<MenuLoading>().StartDownloadingAllAssets();
 
         /**
          * 

@@ -102,6 +102,9 @@ public class SyncDataManager : SingletonPersistent<SyncDataManager> {
                             IsConflictData = true;
                             DataConflictEvent.Raise();
                         }
+                        else {
+                            isWaitingForSyncData = false;
+                        }
                     }
                     else {
                         isWaitingForSyncData = false;

@@ -91,6 +91,27 @@ public sealed class Game : IDisposable
         }
     }
 
+    /// <summary>A tap on a button: what its onClick calls.</summary>
+    public static void Tap(UnityEngine.UI.Button button)
+    {
+        button.onClick.Invoke();
+        Engine.Step();
+    }
+
+    /// <summary>One finger stroke through the given screen points, a frame each, then the finger lifts.</summary>
+    public static void Stroke(params Vector2[] points)
+    {
+        for (int i = 0; i < points.Length; i++)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = points[i], phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, type = TouchType.Direct });
+            Engine.Step();
+        }
+        Input.SetTouches(new Touch { fingerId = 0, position = points[points.Length - 1], phase = TouchPhase.Ended, type = TouchType.Direct });
+        Engine.Step();
+        Input.SetTouches();
+        Engine.Step();
+    }
+
     static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
