@@ -39,18 +39,7 @@ public class BootTests
     }
 
     /// <summary>The button of that name in the menu on top.</summary>
-    static Button Button(string name) => Child(Game.Current.transform, name).GetComponent<Button>();
-
-    static Transform Child(Transform t, string name)
-    {
-        if (t.name == name) return t;
-        for (int i = 0; i < t.childCount; i++)
-        {
-            Transform found = Child(t.GetChild(i), name);
-            if (found != null) return found;
-        }
-        return null;
-    }
+    static Button Button(string name) => Game.Named(Game.Current.transform, name).GetComponent<Button>();
 
     static object Private(string field) => typeof(TrackingManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TrackingManager.Instance);
 

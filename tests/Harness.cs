@@ -91,6 +91,18 @@ public sealed class Game : IDisposable
         }
     }
 
+    /// <summary>The object of that name at or under root, depth first, or null.</summary>
+    public static Transform Named(Transform root, string name)
+    {
+        if (root.name == name) return root;
+        foreach (Transform child in root)
+        {
+            Transform found = Named(child, name);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
     /// <summary>A tap on a button: what its onClick calls.</summary>
     public static void Tap(UnityEngine.UI.Button button)
     {

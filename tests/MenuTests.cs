@@ -10,20 +10,9 @@ using Xunit;
 
 public class MenuTests
 {
-    static Transform Child(Transform t, string name)
-    {
-        if (t.name == name) return t;
-        for (int i = 0; i < t.childCount; i++)
-        {
-            Transform found = Child(t.GetChild(i), name);
-            if (found != null) return found;
-        }
-        return null;
-    }
-
     static T Part<T>(Component root, string name) where T : Component
     {
-        Transform t = Child(root.transform, name);
+        Transform t = Game.Named(root.transform, name);
         Assert.True(t != null, name + " not found under " + root.name);
         return t.GetComponent<T>();
     }

@@ -24,14 +24,7 @@ public class ResultTests
         return game.Boot();
     }
 
-    static Transform Named(Transform t, string name)
-    {
-        if (t.name == name) return t;
-        for (int i = 0; i < t.childCount; i++) { Transform f = Named(t.GetChild(i), name); if (f != null) return f; }
-        return null;
-    }
-
-    static GameObject Part(string name) => Named(Game.Current.transform, name).gameObject;
+    static GameObject Part(string name) => Game.Named(Game.Current.transform, name).gameObject;
     static void Tap(string button) => Game.Tap(Part(button).GetComponent<Button>());
 
     static void Settle() => Engine.RunUntil(() => !UIManager.Instance.IsMenuInTransition() && !Transition.Instance.IsInTransition, 15f);

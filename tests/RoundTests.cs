@@ -16,14 +16,7 @@ public class RoundTests
     // ---- helpers ----------------------------------------------------------------------------------------------------
 
     /// <summary>The button of that object name under the menu on top.</summary>
-    static Button Btn(string name) => Under(Game.Current.transform, name).GetComponent<Button>();
-
-    static Transform Under(Transform t, string name)
-    {
-        if (t.name == name) return t;
-        foreach (Transform c in t) { Transform f = Under(c, name); if (f != null) return f; }
-        return null;
-    }
+    static Button Btn(string name) => Game.Named(Game.Current.transform, name).GetComponent<Button>();
 
     /// <summary>A finger down and up at one point.</summary>
     static void Touch() => Game.Stroke(new Vector2(540, 300));

@@ -12,20 +12,9 @@ public class SocialTests
 {
     const string Me = "100004271983645", Noah = "100002846501379", VipSku = "com.cyrevex.draw.story.vipsub";
 
-    static Transform Part(Component root, string name)
-    {
-        foreach (Transform child in root.transform)
-        {
-            if (child.name == name) return child;
-            Transform found = Part(child, name);
-            if (found != null) return found;
-        }
-        return null;
-    }
-
     static void Tap(Component root, string name)
     {
-        Transform part = Part(root, name);
+        Transform part = Game.Named(root.transform, name);
         Assert.True(part != null, name + " not found under " + root.name);
         Game.Tap(part.GetComponent<Button>());
     }
@@ -37,7 +26,7 @@ public class SocialTests
         return Game.Current;
     }
 
-    static string Text(Component root, string name) => Part(root, name).GetComponent<TMPro.TextMeshProUGUI>().text;
+    static string Text(Component root, string name) => Game.Named(root.transform, name).GetComponent<TMPro.TextMeshProUGUI>().text;
 
     static void Until(Func<bool> done, string what) => Assert.True(Engine.RunUntil(done, 10f), what);
 
@@ -80,7 +69,7 @@ public class SocialTests
             Until(() => game.Server.GetPlayerData(Me) == data.GetJSON(), "data not saved on logout");
             Assert.False(FB.IsLoggedIn);
             Assert.Equal("", OfflineData.GetString("FBUID", "?"));
-            Assert.False(Part(settings, "DisconnectButton").gameObject.activeSelf);
+            Assert.False(Game.Named(settings.transform, "DisconnectButton").gameObject.activeSelf);
             Until(() => game.Server.EventNames.Contains("fb_logout"), "logout not tracked");
         }
     }
@@ -116,11 +105,11 @@ public class SocialTests
             LogIn(game);
             Game.WaitFor(MenuType.POPUP_CONFLICT);
             MenuItem conflict = Game.Current;
-            Assert.Equal("LEVEL 1", Text(Part(conflict, "LocalData"), "Levels"));
-            Assert.Equal("Mia Carter", Text(Part(conflict, "CloudData"), "PlayerName"));
-            Assert.Equal("LEVEL 8", Text(Part(conflict, "CloudData"), "Levels"));
+            Assert.Equal("LEVEL 1", Text(Game.Named(conflict.transform, "LocalData"), "Levels"));
+            Assert.Equal("Mia Carter", Text(Game.Named(conflict.transform, "CloudData"), "PlayerName"));
+            Assert.Equal("LEVEL 8", Text(Game.Named(conflict.transform, "CloudData"), "Levels"));
 
-            Tap(Part(conflict, "CloudData"), "ChooseButton");
+            Tap(Game.Named(conflict.transform, "CloudData"), "ChooseButton");
             SaveGameData data = Assets.SaveGameData;
             Assert.Equal(7, data.LevelsUnlock);
             Assert.Equal(2, data.Hearts);
@@ -140,27 +129,27 @@ public class SocialTests
             LogIn(game);
             SaveGameData data = Assets.SaveGameData;
             MenuItem popup = Open(MenuType.POPUP_GIFT);
-            Transform gifts = Part(popup, "GiftContent");
-            Until(() => Part(gifts, "Content").childCount == 3, "friends not listed");
-            Tap(Part(gifts, "Content").GetChild(0), "Button");
+            Transform gifts = Game.Named(popup.transform, "GiftContent");
+            Until(() => Game.Named(gifts, "Content").childCount == 3, "friends not listed");
+            Tap(Game.Named(gifts, "Content").GetChild(0), "Button");
             Tap(gifts, "SendAllButton");
             Until(() => game.Server.Messages.Count(m => m.FromFacebookId == Me) == 3, "hearts not sent");
             Assert.Equal(3, data.LocalData.GiftsSent);
-            Assert.All(Part(gifts, "Content").Cast<Transform>(), row => Assert.False(Part(row, "Button").gameObject.activeSelf));
+            Assert.All(Game.Named(gifts, "Content").Cast<Transform>(), row => Assert.False(Game.Named(row, "Button").gameObject.activeSelf));
 
             string id = game.Server.AddMessage(Noah, Me, "a heart for you");
             Tap(popup, "InboxTab");
-            Transform inbox = Part(popup, "InboxContent");
-            Until(() => Part(inbox, "Content").childCount == 1, "gift not listed");
-            Transform row = Part(inbox, "Content").GetChild(0);
+            Transform inbox = Game.Named(popup.transform, "InboxContent");
+            Until(() => Game.Named(inbox, "Content").childCount == 1, "gift not listed");
+            Transform row = Game.Named(inbox, "Content").GetChild(0);
             Assert.Equal("Noah Bennett", Text(row, "MainText"));
-            Assert.Equal("1", Text(Part(popup, "Badge"), "Number"));
+            Assert.Equal("1", Text(Game.Named(popup.transform, "Badge"), "Number"));
             int hearts = data.Hearts;
             Tap(row, "Button");
             Assert.Equal(hearts + 1, data.Hearts);
             Until(() => game.Server.Messages.Single(m => m.MessageId == id).Read, "gift not marked read");
             Assert.Equal(0, Messenger.Instance.GiftCount);
-            Assert.False(Part(popup, "Notify").gameObject.activeSelf);
+            Assert.False(Game.Named(popup.transform, "Notify").gameObject.activeSelf);
         }
     }
 
@@ -208,7 +197,7 @@ public class SocialTests
             data.AddHearts(-2);
             int hearts = data.Hearts;
             MenuItem popup = Open(MenuType.POPUP_HEARTS);
-            Button video = Part(popup, "RewardedVideoButton").GetComponent<Button>();
+            Button video = Game.Named(popup.transform, "RewardedVideoButton").GetComponent<Button>();
             Assert.True(video.interactable);
             Game.Tap(video);
             Until(() => data.Hearts == hearts + 1, "no heart for the video");
@@ -217,7 +206,7 @@ public class SocialTests
             Tap(popup, "CloseButton");
             UIManager.Instance.PushMenu(MenuType.MENU_DRAW);
             Game.WaitFor(MenuType.MENU_DRAW);
-            Assert.True(Part(Game.Current, "HintButton").GetComponent<CustomizeButton>().Enabled);
+            Assert.True(Game.Named(Game.Current.transform, "HintButton").GetComponent<CustomizeButton>().Enabled);
         }
     }
 
@@ -270,15 +259,15 @@ public class SocialTests
                 Assets.RoundInfo.SetLevel(level);
                 UIManager.Instance.PushMenu(MenuType.MENU_RESULT);
                 Game.WaitFor(MenuType.MENU_RESULT);
-                Assert.Equal(level == 5, Part(Game.Current, "SaveOffer").gameObject.activeSelf);
+                Assert.Equal(level == 5, Game.Named(Game.Current.transform, "SaveOffer").gameObject.activeSelf);
                 if (level == 5) break;
                 UIManager.Instance.PushMenu(MenuType.MENU_MAIN);
                 Game.WaitFor(MenuType.MENU_MAIN);
             }
             MenuItem result = Game.Current;
             Tap(result, "SaveButton");
-            Until(() => FB.IsLoggedIn && !Part(result, "SaveOffer").gameObject.activeSelf, "the offer stays after login");
-            Assert.True(Part(result, "ShareButton").gameObject.activeSelf);
+            Until(() => FB.IsLoggedIn && !Game.Named(result.transform, "SaveOffer").gameObject.activeSelf, "the offer stays after login");
+            Assert.True(Game.Named(result.transform, "ShareButton").gameObject.activeSelf);
         }
     }
 
@@ -297,7 +286,7 @@ public class SocialTests
                 LogIn(game);
                 Assert.Equal(conflict, SyncDataManager.Instance.IsConflictData);
                 Assert.Equal(conflict ? MenuType.POPUP_CONFLICT : MenuType.MENU_MAIN, Game.Current.GetMenuType());
-                if (conflict) Tap(Part(Game.Current, "LocalData"), "ChooseButton");
+                if (conflict) Tap(Game.Named(Game.Current.transform, "LocalData"), "ChooseButton");
                 else Engine.SendApplicationFocus(false);
                 Until(() => game.Server.GetPlayerData(Me) == data.GetJSON(), "my data not uploaded");
                 Assert.Equal(3, data.Hearts);
@@ -314,16 +303,16 @@ public class SocialTests
             game.Server.AddMessage("999", Me, "a heart from a stranger");
             game.Server.AddMessage(Noah, Me, "hello", "text", "chat");
             MenuItem popup = Open(MenuType.POPUP_GIFT);
-            Transform inbox = Part(popup, "InboxContent");
+            Transform inbox = Game.Named(popup.transform, "InboxContent");
             Tap(popup, "InboxTab");
             Until(() => Messenger.Instance.GiftCount == 2, "gifts not fetched");
-            Until(() => Part(inbox, "Content").childCount == 1, "the friend's gift not listed");
-            Assert.False(Part(inbox, "Empty").gameObject.activeSelf);
+            Until(() => Game.Named(inbox, "Content").childCount == 1, "the friend's gift not listed");
+            Assert.False(Game.Named(inbox, "Empty").gameObject.activeSelf);
 
             game.Server.Online = false;
             Tap(popup, "GiftTab");
             Tap(popup, "InboxTab");
-            Until(() => Part(inbox, "Empty").gameObject.activeSelf, "a failed fetch shows no empty inbox");
+            Until(() => Game.Named(inbox, "Empty").gameObject.activeSelf, "a failed fetch shows no empty inbox");
             Assert.Equal(2, Messenger.Instance.GiftCount);
         }
     }
@@ -337,11 +326,11 @@ public class SocialTests
                 OfflineData.SetString("GIFT_SENT_IDS", "100002846501379,100006519237480,100001937264058");
                 OfflineData.SetString("GIFT_TODAY", DateTime.Now.AddDays(-daysAgo).ToShortDateString());
                 LogIn(game);
-                Transform gifts = Part(Open(MenuType.POPUP_GIFT), "GiftContent");
-                Until(() => Part(gifts, "Content").childCount == 3, "friends not listed");
+                Transform gifts = Game.Named(Open(MenuType.POPUP_GIFT).transform, "GiftContent");
+                Until(() => Game.Named(gifts, "Content").childCount == 3, "friends not listed");
                 Engine.Step();
-                Assert.All(Part(gifts, "Content").Cast<Transform>(), row => Assert.Equal(daysAgo == 1, Part(row, "Button").gameObject.activeSelf));
-                Assert.Equal(daysAgo == 0, Part(gifts, "Waiting").gameObject.activeSelf);
+                Assert.All(Game.Named(gifts, "Content").Cast<Transform>(), row => Assert.Equal(daysAgo == 1, Game.Named(row, "Button").gameObject.activeSelf));
+                Assert.Equal(daysAgo == 0, Game.Named(gifts, "Waiting").gameObject.activeSelf);
             }
     }
 
