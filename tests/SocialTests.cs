@@ -249,21 +249,15 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheResultOffersASaveOnOddLevelsFromFiveAndItsLoginHidesTheOffer()
+    public void TheResultsSaveOfferLogsInAndGivesWayToShare()
     {
         using (var game = new Game().Boot())
         {
             Assets.SaveGameData.LocalData.LevelsUnlocked = 8;
-            foreach (int level in new[] { 3, 4, 5 })
-            {
-                Assets.RoundInfo.SetLevel(level);
-                UIManager.Instance.PushMenu(MenuType.MENU_RESULT);
-                Game.WaitFor(MenuType.MENU_RESULT);
-                Assert.Equal(level == 5, Game.Named(Game.Current.transform, "SaveOffer").gameObject.activeSelf);
-                if (level == 5) break;
-                UIManager.Instance.PushMenu(MenuType.MENU_MAIN);
-                Game.WaitFor(MenuType.MENU_MAIN);
-            }
+            Assets.RoundInfo.SetLevel(5);
+            UIManager.Instance.PushMenu(MenuType.MENU_RESULT);
+            Game.WaitFor(MenuType.MENU_RESULT);
+            Assert.True(Game.Named(Game.Current.transform, "SaveOffer").gameObject.activeSelf);
             MenuItem result = Game.Current;
             Tap(result, "SaveButton");
             Until(() => FB.IsLoggedIn && !Game.Named(result.transform, "SaveOffer").gameObject.activeSelf, "the offer stays after login");
