@@ -8,9 +8,9 @@ namespace UnityEngine
 {
     public static class BillingStandIn
     {
-        // Host: the GameObject the answers are sent to, and each product's price in USD (DefaultPrice when not listed).
-        public static string ReceiverName = "IAPHelper";
-        public static float DefaultPrice = 3.99f;
+        // The GameObject the answers are sent to; Host: each product's price in USD (DefaultPrice when not listed).
+        const string ReceiverName = "IAPHelper";
+        const float DefaultPrice = 3.99f;
         public static readonly Dictionary<string, float> Prices = new Dictionary<string, float>();
         // Host: every product the game tried to buy.
         public static readonly List<string> PurchaseAttempts = new List<string>();
@@ -24,8 +24,6 @@ namespace UnityEngine
         // Host: back to the defaults, nothing attempted.
         public static void Reset()
         {
-            ReceiverName = "IAPHelper";
-            DefaultPrice = 3.99f;
             Prices.Clear();
             PurchaseAttempts.Clear();
         }
@@ -46,11 +44,10 @@ namespace UnityEngine
         // Like the Java side's UnitySendMessage: delivered on the next frame, a warning when the object is missing.
         internal static void Send(string message, string argument)
         {
-            string receiver = ReceiverName;
             Engine.Post(() =>
             {
-                GameObject target = GameObject.Find(receiver);
-                if (target == null) Debug.LogWarning("SendMessage: object " + receiver + " not found!");
+                GameObject target = GameObject.Find(ReceiverName);
+                if (target == null) Debug.LogWarning("SendMessage: object " + ReceiverName + " not found!");
                 else target.SendMessage(message, argument);
             });
         }

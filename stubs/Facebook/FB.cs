@@ -10,17 +10,16 @@ using UnityEngine;
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public static class FB
     {
-        // Host: where the player data is read from (a JSON object {"player": user, "friends": [user...]}, user = {"id","name","picture"}).
-        public static string DataFile = Path.Combine(AppContext.BaseDirectory, "Facebook", "players.json");
-        // Host: a picture given as a relative path in the data file is resolved against this address.
-        public static string PictureBaseUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8642") + "/";
+        // Where the player data is read from (a JSON object {"player": user, "friends": [user...]}, user = {"id","name","picture"}).
+        static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "Facebook", "players.json");
+        // A picture given as a relative path in the data file is resolved against this address.
+        static readonly string PictureBaseUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8642") + "/";
         // Host: the next login is cancelled by the player (then the flag clears).
         public static bool CancelNextLogin;
         // Host: every app event logged (ActivateApp logs fb_mobile_activate_app).
@@ -44,7 +43,7 @@ namespace Facebook.Unity
             friends = null;
         }
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             Engine.Post(() =>
             {
@@ -72,10 +71,10 @@ namespace Facebook.Unity
             LogAppEvent("fb_mobile_activate_app");
         }
 
-        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+        public static void LogAppEvent(string logEvent, float? valueToSum = null)
         {
             RequireInit();
-            AppEvents.Add(new AppEvent(logEvent, valueToSum, parameters));
+            AppEvents.Add(new AppEvent(logEvent, valueToSum));
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
@@ -108,20 +107,20 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        // Graph API over the local data: `me`, `<user id>` and `me/friends`, with `fields` of id, name, picture.
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        // Graph API over the local data: `me` and `me/friends`, with `fields` of id, name, picture.
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
             RequireInit();
             Engine.Post(() =>
             {
                 string raw = AccessToken.CurrentAccessToken == null
                     ? GraphError(190, "OAuthException", "An active access token must be used to query information about the current user.")
-                    : Graph(query, method);
+                    : Graph(query);
                 if (callback != null) callback(new FacebookResult(raw));
             });
         }
 
-        static string Graph(string query, HttpMethod method)
+        static string Graph(string query)
         {
             string path = query.TrimStart('/');
             var args = new Dictionary<string, string>();
@@ -136,23 +135,14 @@ namespace Facebook.Unity
                 path = path.Substring(0, q);
             }
             string[] parts = path.TrimEnd('/').Split('/');
-            Dictionary<string, object> user = parts[0] == "me" ? player : friends.Concat(new[] { player }).FirstOrDefault(u => (string)u["id"] == parts[0]);
-            if (method != HttpMethod.GET || user == null || parts.Length > 2 || (parts.Length == 2 && (parts[1] != "friends" || user != player)))
-                return GraphError(100, "GraphMethodException", "Unsupported " + method + " request for '" + path + "'.");
+            if (parts[0] != "me" || parts.Length > 2 || (parts.Length == 2 && parts[1] != "friends"))
+                return GraphError(100, "GraphMethodException", "Unsupported GET request for '" + path + "'.");
 
             List<string> fields = SplitFields(args.ContainsKey("fields") ? args["fields"] : "id,name");
-            string unknown = fields.FirstOrDefault(f => f != "id" && f != "name" && f != "picture");
-            if (unknown != null) return GraphError(100, "OAuthException", "(#100) Tried accessing nonexisting field (" + unknown + ")");
-
-            if (parts.Length == 1) return Json.Serialize(UserNode(user, fields));
+            if (parts.Length == 1) return Json.Serialize(UserNode(player, fields));
 
             var data = friends.Select(f => (object)UserNode(f, fields)).ToList();
-            var result = new Dictionary<string, object> { { "data", data } };
-            if (friends.Count > 0)
-                result["paging"] = new Dictionary<string, object> { { "cursors", new Dictionary<string, object> {
-                    { "before", Cursor(friends[0]) }, { "after", Cursor(friends[friends.Count - 1]) } } } };
-            result["summary"] = new Dictionary<string, object> { { "total_count", friends.Count } };
-            return Json.Serialize(result);
+            return Json.Serialize(new Dictionary<string, object> { { "data", data } });
         }
 
         // "picture{url},name" -> picture, name (sub-fields of a field are dropped).
@@ -191,18 +181,13 @@ namespace Facebook.Unity
             return picture.Contains("://") ? picture : PictureBaseUrl.TrimEnd('/') + "/" + picture.TrimStart('/');
         }
 
-        static string Cursor(Dictionary<string, object> user)
-        {
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes((string)user["id"]));
-        }
-
         static string GraphError(int code, string type, string message)
         {
             return Json.Serialize(new Dictionary<string, object> { { "error", new Dictionary<string, object> {
                 { "message", message }, { "type", type }, { "code", code } } } });
         }
 
-        // Invites the `to` friends (all friends when null), less excludeIds, at most maxRecipients; answers {"request","to"}.
+        // Invites every friend; answers {"request","to"}.
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
@@ -214,7 +199,7 @@ namespace Facebook.Unity
                     raw = GraphError(190, "OAuthException", "An active access token must be used.");
                 else
                 {
-                    var invited = (to ?? friends.Select(f => (string)f["id"])).Except(excludeIds ?? new string[0]).Take(maxRecipients ?? int.MaxValue).ToList();
+                    var invited = friends.Select(f => (string)f["id"]).ToList();
                     raw = invited.Count == 0
                         ? Json.Serialize(new Dictionary<string, object> { { "cancelled", true } })
                         : Json.Serialize(new Dictionary<string, object> { { "request", (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() * 10 + ++lastRequestId).ToString() }, { "to", invited } });
@@ -229,13 +214,11 @@ namespace Facebook.Unity
     {
         public readonly string Name;
         public readonly float? ValueToSum;
-        public readonly Dictionary<string, object> Parameters;
 
-        public AppEvent(string name, float? valueToSum, Dictionary<string, object> parameters)
+        public AppEvent(string name, float? valueToSum)
         {
             Name = name;
             ValueToSum = valueToSum;
-            Parameters = parameters;
         }
     }
 }

@@ -9,7 +9,6 @@ namespace Firebase.Messaging
     public static class FirebaseMessaging
     {
         static readonly object gate = new object();
-        static EventHandler<TokenReceivedEventArgs> tokenReceived;
         static EventHandler<MessageReceivedEventArgs> messageReceived;
 
         // Host: this device's registration token (derived from SystemInfo.deviceUniqueIdentifier).
@@ -25,12 +24,8 @@ namespace Firebase.Messaging
         // A new handler is sent the token on the next frame (the game subscribes from a task continuation, off the game thread).
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived
         {
-            add
-            {
-                lock (gate) tokenReceived += value;
-                Engine.Post(() => value(null, new TokenReceivedEventArgs(Token)));
-            }
-            remove { lock (gate) tokenReceived -= value; }
+            add { Engine.Post(() => value(null, new TokenReceivedEventArgs(Token))); }
+            remove { }
         }
 
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived
@@ -54,11 +49,7 @@ namespace Firebase.Messaging
         // Host: forget every subscriber (a fresh app start).
         public static void Reset()
         {
-            lock (gate)
-            {
-                tokenReceived = null;
-                messageReceived = null;
-            }
+            lock (gate) messageReceived = null;
         }
     }
 

@@ -15,13 +15,9 @@ public class IronSource
     }
 
     // Host: state tests read.
-    public string AppKey { get; private set; }
     public bool BannerVisible { get; private set; }
     public readonly List<string> ShownInterstitials = new List<string>();
     public readonly List<string> ShownRewardedVideos = new List<string>();
-    // Host: what each rewarded placement gives (showRewardedVideo() uses DefaultRewardedVideo).
-    public readonly Dictionary<string, IronSourcePlacement> RewardedPlacements = new Dictionary<string, IronSourcePlacement> {
-        { "DefaultRewardedVideo", new IronSourcePlacement("DefaultRewardedVideo", "Heart", 1) } };
 
     bool bannerLoaded;
     bool interstitialReady;
@@ -36,7 +32,6 @@ public class IronSource
 
     public void init(string appKey)
     {
-        AppKey = appKey;
         Engine.Post(() => SetRewardedVideoAvailable(true));
     }
 
@@ -85,18 +80,17 @@ public class IronSource
         return interstitialReady;
     }
 
-    // Opened, shown and closed on successive frames; another load is needed before the next show.
+    // Opened and closed on successive frames; another load is needed before the next show.
     public void showInterstitial(string placementName = "DefaultInterstitial")
     {
         if (!interstitialReady)
         {
-            Engine.Post(() => IronSourceEvents.InterstitialShowFailed(new IronSourceError(509, "Show Fail - No ads to show")));
+            Engine.Post(() => IronSourceEvents.InterstitialShowFailed(new IronSourceError("Show Fail - No ads to show")));
             return;
         }
         interstitialReady = false;
         ShownInterstitials.Add(placementName);
         Chain(() => IronSourceEvents.InterstitialOpened(),
-            () => IronSourceEvents.InterstitialShowSucceeded(),
             () => IronSourceEvents.InterstitialClosed());
     }
 
@@ -105,11 +99,11 @@ public class IronSource
         return rewardedVideoAvailable;
     }
 
-    // Opened, rewarded with the placement's reward, closed, then the next video is available again.
+    // Opened, rewarded with a heart, closed, then the next video is available again.
     public void showRewardedVideo(string placementName = "DefaultRewardedVideo")
     {
         if (!rewardedVideoAvailable) return;
-        IronSourcePlacement placement = RewardedPlacements[placementName];
+        IronSourcePlacement placement = new IronSourcePlacement("Heart", 1);
         ShownRewardedVideos.Add(placementName);
         rewardedVideoAvailable = false;
         Chain(() => IronSourceEvents.RewardedVideoOpened(),
@@ -151,45 +145,32 @@ public class IronSourceConfig
 
 public class IronSourceBannerSize
 {
-    public static readonly IronSourceBannerSize SMART = new IronSourceBannerSize("SMART");
-
-    public readonly string Description;
-
-    IronSourceBannerSize(string description)
-    {
-        Description = description;
-    }
+    public static readonly IronSourceBannerSize SMART = new IronSourceBannerSize();
 }
 
 public class IronSourceError
 {
-    readonly int code;
     readonly string description;
 
-    public IronSourceError(int code, string description)
+    public IronSourceError(string description)
     {
-        this.code = code;
         this.description = description;
     }
 
-    public int getCode() { return code; }
     public string getDescription() { return description; }
 }
 
 public class IronSourcePlacement
 {
-    readonly string placementName;
     readonly string rewardName;
     readonly int rewardAmount;
 
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
+    public IronSourcePlacement(string rewardName, int rewardAmount)
     {
-        this.placementName = placementName;
         this.rewardName = rewardName;
         this.rewardAmount = rewardAmount;
     }
 
-    public string getPlacementName() { return placementName; }
     public string getRewardName() { return rewardName; }
     public int getRewardAmount() { return rewardAmount; }
 }

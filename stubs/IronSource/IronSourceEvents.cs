@@ -10,7 +10,6 @@ public static class IronSourceEvents
     public static event Action onInterstitialAdReadyEvent;
     public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent;
     public static event Action onInterstitialAdOpenedEvent;
-    public static event Action onInterstitialAdShowSucceededEvent;
     public static event Action<IronSourceError> onInterstitialAdShowFailedEvent;
     public static event Action onInterstitialAdClickedEvent;
     public static event Action onInterstitialAdClosedEvent;
@@ -24,7 +23,6 @@ public static class IronSourceEvents
     internal static void BannerLoaded() { if (onBannerAdLoadedEvent != null) onBannerAdLoadedEvent(); }
     internal static void InterstitialReady() { if (onInterstitialAdReadyEvent != null) onInterstitialAdReadyEvent(); }
     internal static void InterstitialOpened() { if (onInterstitialAdOpenedEvent != null) onInterstitialAdOpenedEvent(); }
-    internal static void InterstitialShowSucceeded() { if (onInterstitialAdShowSucceededEvent != null) onInterstitialAdShowSucceededEvent(); }
     internal static void InterstitialShowFailed(IronSourceError error) { if (onInterstitialAdShowFailedEvent != null) onInterstitialAdShowFailedEvent(error); }
     internal static void InterstitialClosed() { if (onInterstitialAdClosedEvent != null) onInterstitialAdClosedEvent(); }
     internal static void RewardedVideoAvailabilityChanged(bool available) { if (onRewardedVideoAvailabilityChangedEvent != null) onRewardedVideoAvailabilityChangedEvent(available); }
@@ -40,7 +38,6 @@ public static class IronSourceEvents
         onInterstitialAdReadyEvent = null;
         onInterstitialAdLoadFailedEvent = null;
         onInterstitialAdOpenedEvent = null;
-        onInterstitialAdShowSucceededEvent = null;
         onInterstitialAdShowFailedEvent = null;
         onInterstitialAdClickedEvent = null;
         onInterstitialAdClosedEvent = null;

@@ -19,7 +19,7 @@ namespace Server
     /// The game's server. Routes (relative to <see cref="BaseUrl"/>, matched on the path):
     /// tracking/connect, player/auth, rc/config, config/&lt;hash&gt;.json, tracking/event, rc/build,
     /// player/push/registration, player/data/fetch|save, player/lb, player/score/save|info|add|change,
-    /// player/message/send|fetch|read, bundles/&lt;name&gt;. Anything else: logged and 404.
+    /// player/message/send|fetch|read, bundles/&lt;name&gt;. Anything else: 404.
     /// </summary>
     public class GameServer : IDisposable
     {
@@ -37,32 +37,26 @@ namespace Server
         private Task loop;
 
         private readonly Dictionary<string, string> gjuidByDevice = new Dictionary<string, string>();
-        private readonly Dictionary<string, JsonElement> players = new Dictionary<string, JsonElement>();
         private readonly List<JsonElement> events = new List<JsonElement>();
         private readonly Dictionary<string, string> pushTokens = new Dictionary<string, string>();
         private readonly Dictionary<string, string> playerData = new Dictionary<string, string>();
         private readonly List<ScoreEntry> scores = new List<ScoreEntry>();
         private readonly List<Message> messages = new List<Message>();
         private readonly List<string> requestLog = new List<string>();
-        private readonly List<string> unknownRequests = new List<string>();
         private int nextMessageId = 1;
         private string configJson;
 
-        public GameServer(int port, string dataDir = null)
+        public GameServer(int port)
         {
-            Port = port;
-            DataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "Server", "data");
+            DataDir = Path.Combine(AppContext.BaseDirectory, "Server", "data");
             BaseUrl = "http://127.0.0.1:" + port + "/";
             var configPath = Path.Combine(DataDir, "config.json");
             configJson = File.Exists(configPath) ? File.ReadAllText(configPath) : null;
         }
 
-        public int Port { get; }
-        public string DataDir { get; }
+        string DataDir { get; }
         /// <summary>"http://127.0.0.1:&lt;port&gt;/"</summary>
         public string BaseUrl { get; }
-        /// <summary>BaseUrl in base64, as GameInfo.apiURL holds it.</summary>
-        public string ApiUrlBase64 => Convert.ToBase64String(Encoding.UTF8.GetBytes(BaseUrl));
 
         /// <summary>
         /// False closes the port (clients get "connection refused", a network error) while keeping
@@ -83,10 +77,6 @@ namespace Server
         private bool started;
         /// <summary>What rc/build answers as the latest build number.</summary>
         public int LatestBuildNumber { get; set; } = 1;
-        /// <summary>When set, requests without this Cyrevex-Token header are answered 401.</summary>
-        public string RequiredToken { get; set; }
-        /// <summary>Writes a line per request and per unknown route; null = silent.</summary>
-        public TextWriter Log { get; set; }
 
         /// <summary>The remote config JSON (with {{BASE_URL}} placeholders); read from DataDir/config.json, settable.</summary>
         public string ConfigJson
@@ -111,8 +101,6 @@ namespace Server
 
         #region Start / Stop
 
-        public bool IsRunning => listener != null && listener.IsListening;
-
         public void Start()
         {
             started = true;
@@ -127,7 +115,7 @@ namespace Server
 
         private void Listen()
         {
-            if (IsRunning) return;
+            if (listener != null && listener.IsListening) return;
             listener = new HttpListener();
             listener.Prefixes.Add(BaseUrl);
             listener.Start();
@@ -184,23 +172,8 @@ namespace Server
         /// <summary>"METHOD path" of every request answered, in order.</summary>
         public List<string> RequestLog { get { lock (gate) return new List<string>(requestLog); } }
 
-        /// <summary>"METHOD path" of requests to routes this server does not know.</summary>
-        public List<string> UnknownRequests { get { lock (gate) return new List<string>(unknownRequests); } }
-
-        /// <summary>The gjuid given to a device id, or null.</summary>
-        public string GetGjuid(string deviceId)
-        {
-            lock (gate) return deviceId != null && gjuidByDevice.TryGetValue(deviceId, out var id) ? id : null;
-        }
-
         /// <summary>Device id → gjuid of every player authenticated.</summary>
         public Dictionary<string, string> Gjuids { get { lock (gate) return new Dictionary<string, string>(gjuidByDevice); } }
-
-        /// <summary>The last auth body (AuthenInfo JSON) sent for a gjuid.</summary>
-        public JsonElement? GetPlayer(string gjuid)
-        {
-            lock (gate) return gjuid != null && players.TryGetValue(gjuid, out var p) ? p : (JsonElement?)null;
-        }
 
         /// <summary>gjUid → push token registered.</summary>
         public Dictionary<string, string> PushTokens { get { lock (gate) return new Dictionary<string, string>(pushTokens); } }
@@ -219,17 +192,6 @@ namespace Server
 
         /// <summary>Every score stored: (bundleId, scoreType, facebookId, name, score, numMatch).</summary>
         public List<ScoreEntry> Scores { get { lock (gate) return scores.Select(s => s.Copy()).ToList(); } }
-
-        /// <summary>Sets a player's score on a board directly (as if saved earlier).</summary>
-        public void SetScore(string bundleId, string scoreType, string facebookId, string name, double score)
-        {
-            lock (gate)
-            {
-                var e = FindOrAddScore(bundleId, scoreType, facebookId);
-                e.Name = name ?? e.Name;
-                e.Score = score;
-            }
-        }
 
         /// <summary>Every message stored (one per recipient), in sending order.</summary>
         public List<Message> Messages { get { lock (gate) return messages.Select(m => m.Copy()).ToList(); } }
@@ -255,15 +217,11 @@ namespace Server
                 body = reader.ReadToEnd();
 
             lock (gate) requestLog.Add(method + " " + path);
-            Log?.WriteLine("[GameServer] " + method + " " + path + (body.Length > 0 ? " " + body : string.Empty));
 
             Reply reply;
             try
             {
-                if (RequiredToken != null && req.Headers["Cyrevex-Token"] != RequiredToken)
-                    reply = Json(401, new { message = "unauthorized" });
-                else
-                    reply = Route(method, path, req.QueryString, body);
+                reply = Route(method, path, req.QueryString, body);
             }
             catch (JsonException e)
             {
@@ -282,9 +240,8 @@ namespace Server
                 res.OutputStream.Write(reply.Body, 0, reply.Body.Length);
                 res.OutputStream.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Log?.WriteLine("[GameServer] write failed: " + e.Message);
             }
         }
 
@@ -311,18 +268,16 @@ namespace Server
             }
             if (path.StartsWith("config/", StringComparison.Ordinal) && method == "GET")
             {
-                if (ConfigJson == null) return NotFound(method, path);
+                if (ConfigJson == null) return NotFound(path);
                 return new Reply(200, "application/json", Encoding.UTF8.GetBytes(ServedConfigJson));
             }
             if (path.StartsWith("bundles/", StringComparison.Ordinal) && method == "GET")
-                return Bundle(method, path);
-            return NotFound(method, path);
+                return Bundle(path);
+            return NotFound(path);
         }
 
-        private Reply NotFound(string method, string path)
+        private static Reply NotFound(string path)
         {
-            lock (gate) unknownRequests.Add(method + " " + path);
-            Log?.WriteLine("[GameServer] unknown route: " + method + " " + path);
             return Json(404, new { message = "not found: " + path });
         }
 
@@ -347,7 +302,6 @@ namespace Server
                     gjuid = Guid.NewGuid().ToString("N");
                     gjuidByDevice[device] = gjuid;
                 }
-                players[gjuid] = json.Clone();
             }
             // One flat pair: the game strips braces and quotes and splits on ':'.
             return Json(200, new { gjuid = gjuid });
@@ -412,17 +366,12 @@ namespace Server
 
         private Reply ScoreSave(string body)
         {
-            var json = Parse(body);
-            lock (gate)
+            return ScoreUpdate(body, (e, json) =>
             {
-                var e = ScoreOf(json);
-                if (e == null) return Json(400, new { message = "facebookId missing" });
                 var score = GetDouble(json, "score");
                 if (score > e.Score) e.Score = score;
                 e.NumMatch += (int)GetDouble(json, "numMatch");
-                UpdateName(e, json);
-                return Json(200, new { data = new[] { e.ToJson(RankOf(e)) } });
-            }
+            });
         }
 
         private Reply ScoreInfo(string body)
@@ -439,29 +388,34 @@ namespace Server
 
         private Reply ScoreAdd(string body)
         {
-            var json = Parse(body);
-            lock (gate)
+            return ScoreUpdate(body, (e, json) =>
             {
-                var e = ScoreOf(json);
-                if (e == null) return Json(400, new { message = "facebookId missing" });
                 e.Score += GetDouble(json, "amount");
                 e.NumMatch += (int)GetDouble(json, "numMatch");
-                UpdateName(e, json);
-                return Json(200, new { data = new[] { e.ToJson(RankOf(e)) } });
-            }
+            });
         }
 
         /// <summary>Changes the player's shown name (and country) on that board.</summary>
         private Reply ScoreChange(string body)
+        {
+            return ScoreUpdate(body, (e, json) =>
+            {
+                var country = GetString(json, "country");
+                if (!string.IsNullOrEmpty(country)) e.Country = country;
+            });
+        }
+
+        /// <summary>The player's entry on the board of the body, changed, then renamed when the body names it.</summary>
+        private Reply ScoreUpdate(string body, Action<ScoreEntry, JsonElement> change)
         {
             var json = Parse(body);
             lock (gate)
             {
                 var e = ScoreOf(json);
                 if (e == null) return Json(400, new { message = "facebookId missing" });
-                UpdateName(e, json);
-                var country = GetString(json, "country");
-                if (!string.IsNullOrEmpty(country)) e.Country = country;
+                change(e, json);
+                var name = GetString(json, "name");
+                if (!string.IsNullOrEmpty(name)) e.Name = name;
                 return Json(200, new { data = new[] { e.ToJson(RankOf(e)) } });
             }
         }
@@ -469,7 +423,7 @@ namespace Server
         private Reply MessageSend(string body)
         {
             var json = Parse(body);
-            var from = GetString(json, "fromFacebookId") ?? GetString(json, "facebookId");
+            var from = GetString(json, "fromFacebookId");
             var to = GetIds(json);
             if (string.IsNullOrEmpty(from) || to.Count == 0)
                 return Json(400, new { message = "sender or recipients missing" });
@@ -488,7 +442,7 @@ namespace Server
         private Reply MessageFetch(string body)
         {
             var json = Parse(body);
-            var to = GetString(json, "facebookId") ?? GetString(json, "toFacebookId");
+            var to = GetString(json, "facebookId");
             if (string.IsNullOrEmpty(to)) return Json(400, new { message = "facebookId missing" });
             var category = GetString(json, "category");
             List<object> list;
@@ -511,12 +465,12 @@ namespace Server
             }
         }
 
-        private Reply Bundle(string method, string path)
+        private Reply Bundle(string path)
         {
             var name = path.Substring("bundles/".Length);
-            if (name.Length == 0 || name.Contains("..") || name.Contains('/') || name.Contains('\\')) return NotFound(method, path);
+            if (name.Length == 0 || name.Contains("..") || name.Contains('/') || name.Contains('\\')) return NotFound(path);
             var folder = Path.Combine(DataDir, "bundles", name);
-            if (!Directory.Exists(folder)) return NotFound(method, path);
+            if (!Directory.Exists(folder)) return NotFound(path);
             using (var ms = new MemoryStream())
             {
                 using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
@@ -556,15 +510,9 @@ namespace Server
 
         private static List<string> GetIds(JsonElement json)
         {
-            foreach (var name in new[] { "toIds", "toFacebookIds", "toFacebookId", "to" })
-            {
-                if (json.ValueKind != JsonValueKind.Object || !json.TryGetProperty(name, out var v)) continue;
-                IEnumerable<string> ids = v.ValueKind == JsonValueKind.Array
-                    ? v.EnumerateArray().Select(x => x.ToString())
-                    : (v.ValueKind == JsonValueKind.String ? v.GetString() : v.ToString()).Split(',');
-                return ids.Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
-            }
-            return new List<string>();
+            if (json.ValueKind != JsonValueKind.Object || !json.TryGetProperty("toFacebookIds", out var v) || v.ValueKind != JsonValueKind.Array)
+                return new List<string>();
+            return v.EnumerateArray().Select(x => x.ToString().Trim()).Where(s => s.Length > 0).ToList();
         }
 
         private ScoreEntry FindOrAddScore(string bundleId, string scoreType, string facebookId)
@@ -583,12 +531,6 @@ namespace Server
             var fb = GetString(json, "facebookId");
             if (string.IsNullOrEmpty(fb)) return null;
             return FindOrAddScore(GetString(json, "bundleId"), GetString(json, "scoreType"), fb);
-        }
-
-        private static void UpdateName(ScoreEntry e, JsonElement json)
-        {
-            var name = GetString(json, "name");
-            if (!string.IsNullOrEmpty(name)) e.Name = name;
         }
 
         private List<ScoreEntry> Ranked(string bundleId, string scoreType)

@@ -63,19 +63,17 @@ namespace TensorFlow
 
         public TFOutput this[int index]
         {
-            get { return new TFOutput(this, index); }
+            get { return new TFOutput(this); }
         }
     }
 
     public struct TFOutput
     {
         public TFOperation Operation { get; private set; }
-        public int Index { get; private set; }
 
-        public TFOutput(TFOperation operation, int index = 0)
+        internal TFOutput(TFOperation operation)
         {
             Operation = operation;
-            Index = index;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace TensorFlow
                 return this;
             }
 
-            // input_1 answers the tensor fed to it; output_node0 answers float[1, classes] of scores in 0..1.
+            // Each fetch (the game fetches output_node0) answers float[1, classes] of scores in 0..1.
             public TFTensor[] Run()
             {
                 var results = new TFTensor[fetches.Count];
@@ -55,14 +55,10 @@ namespace TensorFlow
                 {
                     TFTensor input;
                     if (!inputs.TryGetValue("input_1", out input)) throw new InvalidOperationException("input_1 must be fed before running the graph");
-                    if (fetches[i].Operation.Name == "output_node0")
-                    {
-                        float[] scores = Recognizer.Score(graph.Templates, input.Data, (int)input.Shape.Dims[1], (int)input.Shape.Dims[2]);
-                        var value = new float[1, scores.Length];
-                        for (int c = 0; c < scores.Length; c++) value[0, c] = scores[c];
-                        results[i] = new TFTensor(new TFShape(1, scores.Length), null, value);
-                    }
-                    else results[i] = input;
+                    float[] scores = Recognizer.Score(graph.Templates, input.Data, (int)input.Shape.Dims[1], (int)input.Shape.Dims[2]);
+                    var value = new float[1, scores.Length];
+                    for (int c = 0; c < scores.Length; c++) value[0, c] = scores[c];
+                    results[i] = new TFTensor(new TFShape(1, scores.Length), null, value);
                 }
                 return results;
             }
@@ -89,13 +85,10 @@ namespace TensorFlow
             return new TFTensor(shape, copy, null);
         }
 
-        // An array shaped like the tensor (e.g. float[1, classes]).
+        // An array shaped like the tensor (float[1, classes]).
         public object GetValue()
         {
-            if (value != null) return value;
-            Array shaped = Array.CreateInstance(typeof(float), Array.ConvertAll(Shape.Dims, d => (int)d));
-            Buffer.BlockCopy(Data, 0, shaped, 0, Data.Length * sizeof(float));
-            return shaped;
+            return value;
         }
     }
 

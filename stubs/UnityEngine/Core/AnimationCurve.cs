@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Keyframe and AnimationCurve (evaluated piecewise linearly between keys).
+// Stand-in for UnityEngine's Keyframe and AnimationCurve (keys in time order).
 using System;
 using System.Collections.Generic;
 
@@ -9,15 +9,8 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public float inTangent;
-        public float outTangent;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
@@ -34,8 +27,7 @@ namespace UnityEngine
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
-            float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
 
         public Keyframe[] keys
@@ -71,24 +63,6 @@ namespace UnityEngine
                 return i;
             }
             return at;
-        }
-
-        public float Evaluate(float time)
-        {
-            if (m_Keys.Count == 0) return 0f;
-            if (time <= m_Keys[0].time) return m_Keys[0].value;
-            Keyframe last = m_Keys[m_Keys.Count - 1];
-            if (time >= last.time) return last.value;
-            for (int i = 1; i < m_Keys.Count; i++)
-            {
-                Keyframe a = m_Keys[i - 1], b = m_Keys[i];
-                if (time <= b.time)
-                {
-                    float t = (time - a.time) / (b.time - a.time);
-                    return a.value + (b.value - a.value) * t;
-                }
-            }
-            return last.value;
         }
     }
 }

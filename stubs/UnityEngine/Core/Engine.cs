@@ -82,17 +82,17 @@ namespace UnityEngine
         // Steps until that much simulated (unscaled) time has passed.
         public static void Run(float seconds, float frame = 1f / 30f)
         {
-            float end = Time.unscaledTime + seconds;
-            while (Time.unscaledTime < end - frame * 0.001f) Step(Math.Min(frame, end - Time.unscaledTime));
+            float end = Time.time + seconds;
+            while (Time.time < end - frame * 0.001f) Step(Math.Min(frame, end - Time.time));
         }
 
         // Steps until done() is true (checked before each frame); false when maxSeconds passed first.
         public static bool RunUntil(Func<bool> done, float maxSeconds, float frame = 1f / 30f)
         {
-            float end = Time.unscaledTime + maxSeconds;
+            float end = Time.time + maxSeconds;
             while (!done())
             {
-                if (Time.unscaledTime >= end) return false;
+                if (Time.time >= end) return false;
                 Step(frame);
             }
             return true;

@@ -14,13 +14,7 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
 
-        protected void RemoveCall(Delegate call)
-        {
-            int i = m_Calls.LastIndexOf(call);
-            if (i >= 0) m_Calls.RemoveAt(i);
-        }
-
-        // A snapshot, so a listener may add or remove listeners while the event runs.
+        // A snapshot, so a listener may add listeners while the event runs.
         protected Delegate[] Calls() { return m_Calls.ToArray(); }
     }
 
@@ -28,7 +22,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { foreach (Delegate d in Calls()) ((UnityAction)d)(); }
     }
 
@@ -36,7 +29,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
     }
 }

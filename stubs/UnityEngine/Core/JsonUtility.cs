@@ -134,12 +134,6 @@ namespace UnityEngine
             return obj;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            ReadFields(objectToOverwrite, Parse(json), 0);
-        }
-
         static JsonElement Parse(string json)
         {
             JsonDocument doc;

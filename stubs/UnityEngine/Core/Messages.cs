@@ -50,11 +50,6 @@ namespace UnityEngine
             return m.GetParameters().Length == 0 ? Array.Empty<object>() : args;
         }
 
-        public static bool Has(object target, string name)
-        {
-            return Candidates(target.GetType(), name).Length > 0;
-        }
-
         // Calls a method by name; exceptions are logged (catch) or passed on. A missing method returns null, or throws when asked.
         public static object Call(object target, string name, object[] args, bool catchExceptions, bool throwIfMissing)
         {

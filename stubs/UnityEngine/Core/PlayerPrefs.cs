@@ -12,7 +12,6 @@ namespace UnityEngine
         {
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
         }
 
         static readonly object s_Lock = new object();
@@ -57,7 +56,6 @@ namespace UnityEngine
                 Store store = Current;
                 store.Strings.Remove(key);
                 store.Ints.Remove(key);
-                store.Floats.Remove(key);
                 table(store)[key] = value;
             }
             Save();
@@ -74,46 +72,17 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Set(s => s.Strings, key, value ?? ""); }
         public static void SetInt(string key, int value) { Set(s => s.Ints, key, value); }
-        public static void SetFloat(string key, float value) { Set(s => s.Floats, key, value); }
 
-        public static string GetString(string key) { return Get(s => s.Strings, key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(s => s.Strings, key, defaultValue); }
-        public static int GetInt(string key) { return Get(s => s.Ints, key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(s => s.Ints, key, defaultValue); }
-        public static float GetFloat(string key) { return Get(s => s.Floats, key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Get(s => s.Floats, key, defaultValue); }
 
         public static bool HasKey(string key)
         {
             lock (s_Lock)
             {
                 Store s = Current;
-                return s.Strings.ContainsKey(key) || s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key);
+                return s.Strings.ContainsKey(key) || s.Ints.ContainsKey(key);
             }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_Lock)
-            {
-                Store s = Current;
-                s.Strings.Remove(key);
-                s.Ints.Remove(key);
-                s.Floats.Remove(key);
-            }
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Store s = Current;
-                s.Strings.Clear();
-                s.Ints.Clear();
-                s.Floats.Clear();
-            }
-            Save();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's LineRenderer: a polyline's points, widths (start/end, curve, multiplier) and colours, drawn by Camera.Render.
+// Stand-in for UnityEngine's LineRenderer: a polyline's points, widths (start/end, curve) and colours, drawn by Camera.Render.
 using System;
 using System.Collections.Generic;
 
@@ -17,13 +17,11 @@ namespace UnityEngine
         [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
         [SerializeField] float m_StartWidth = 1f;
         [SerializeField] float m_EndWidth = 1f;
-        [SerializeField] float m_WidthMultiplier = 1f;
         [SerializeField] AnimationCurve m_WidthCurve;
         [SerializeField] Color m_StartColor = Color.white;
         [SerializeField] Color m_EndColor = Color.white;
         [SerializeField] LineTextureMode m_TextureMode;
         [SerializeField] int m_NumCornerVertices;
-        [SerializeField] int m_NumCapVertices;
 
         public int positionCount
         {
@@ -67,7 +65,6 @@ namespace UnityEngine
 
         public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; m_WidthCurve = null; } }
         public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; m_WidthCurve = null; } }
-        public float widthMultiplier { get { return m_WidthMultiplier; } set { m_WidthMultiplier = value; } }
 
         // The width along the line (time 0..1 = fraction of its length); unset: start/end widths.
         public AnimationCurve widthCurve
@@ -80,7 +77,6 @@ namespace UnityEngine
         public Color endColor { get { return m_EndColor; } set { m_EndColor = value; } }
         public LineTextureMode textureMode { get { return m_TextureMode; } set { m_TextureMode = value; } }
         public int numCornerVertices { get { return m_NumCornerVertices; } set { m_NumCornerVertices = value; } }
-        public int numCapVertices { get { return m_NumCapVertices; } set { m_NumCapVertices = value; } }
 
         // Drops points closer than `tolerance` (world units) to the simplified line (Ramer-Douglas-Peucker).
         public void Simplify(float tolerance)
@@ -149,7 +145,7 @@ namespace UnityEngine
                 }
             }
             else w = m_StartWidth + (m_EndWidth - m_StartWidth) * t;
-            return w * m_WidthMultiplier;
+            return w;
         }
 
         internal Keyframe[] WidthKeys { get { return m_WidthCurve != null ? m_WidthCurve.keys : null; } }
