@@ -77,7 +77,7 @@ public class LocalPNMgr : SingletonMonoBehavior<LocalPNMgr>
 
     void ClearNotifications()
     {
-		DailyRewardPN.CancelNotification();
-		FullHeartsPN.CancelNotification();
+        DailyRewardPN.CancelNotification();
+        FullHeartsPN.CancelNotification();
     }
 }

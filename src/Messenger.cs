@@ -16,7 +16,7 @@ public class Messenger : SingletonPersistent<Messenger> {
     public GameInfo gameInfo;
     /// <summary>
     /// Raised whenever the kept gifts change (after a fetch and when one is marked read), e.g. for
-    /// the gift badge. May be left empty.
+    /// the gift badge.
     /// </summary>
     public BasicEvent GiftsChangedEvent;
 
@@ -34,25 +34,11 @@ public class Messenger : SingletonPersistent<Messenger> {
 
     /// <summary>
     /// Sends one message from fromFacebookId to every id of toIds, a comma-separated list such as
-    /// "101,102". Nothing is sent when toIds holds no id.
+    /// "101,102".
     /// </summary>
     public void SendMessage(string fromFacebookId, string toIds, string message, string type, string category) {
-        var ids = new List<string>();
-        if (!string.IsNullOrEmpty(toIds)) {
-            foreach (var id in toIds.Split(',')) {
-                if (!string.IsNullOrWhiteSpace(id)) {
-                    ids.Add(id.Trim());
-                }
-            }
-        }
-
-        if (ids.Count == 0) {
-            Logger.Warning("SendMessage without receivers", TAG);
-            return;
-        }
-
         StartCoroutine(SendingMessage(new SendInfo(Singleton<DeviceInfo>.Instance.GJUID, Application.identifier,
-            fromFacebookId, ids.ToArray(), message, type, category)));
+            fromFacebookId, toIds.Split(','), message, type, category)));
     }
 
     /// <summary>
@@ -65,12 +51,10 @@ public class Messenger : SingletonPersistent<Messenger> {
     }
 
     /// <summary>
-    /// Calls action for each kept gift, oldest first. The list may change inside action.
+    /// Calls action for each kept gift, oldest first.
     /// </summary>
     public void ForEachGift(Action<MessageInfo> action) {
-        foreach (var gift in gifts.ToArray()) {
-            action(gift);
-        }
+        gifts.ForEach(action);
     }
 
     /// <summary>
@@ -78,7 +62,7 @@ public class Messenger : SingletonPersistent<Messenger> {
     /// again.
     /// </summary>
     public void MarkRead(string messageId) {
-        if (gifts.RemoveAll(gift => gift.messageId == messageId) > 0 && GiftsChangedEvent != null) {
+        if (gifts.RemoveAll(gift => gift.messageId == messageId) > 0) {
             GiftsChangedEvent.Raise();
         }
 
@@ -118,29 +102,13 @@ public class Messenger : SingletonPersistent<Messenger> {
         }
         else if (request.responseCode == 200) {
             Logger.Info("FetchGifts info: " + request.downloadHandler.text, TAG);
-            FetchResponse response = null;
-            try {
-                response = JsonUtility.FromJson<FetchResponse>(request.downloadHandler.text);
+            FetchResponse response = JsonUtility.FromJson<FetchResponse>(request.downloadHandler.text);
+            gifts.Clear();
+            if (response != null && response.data != null) {
+                gifts.AddRange(response.data);
             }
-            catch (Exception e) {
-                Logger.Error(e.Message, TAG);
-            }
-
-            if (response != null) {
-                gifts.Clear();
-                if (response.data != null) {
-                    // Only unread gifts are asked for; anything else the server sends is left out.
-                    foreach (var message in response.data) {
-                        if (message != null && GIFT_CATEGORY.Equals(message.category)) {
-                            gifts.Add(message);
-                        }
-                    }
-                }
-                result = true;
-                if (GiftsChangedEvent != null) {
-                    GiftsChangedEvent.Raise();
-                }
-            }
+            result = true;
+            GiftsChangedEvent.Raise();
         }
         else {
             Logger.Error("FetchGifts Error: " + request.error + "  - with response code: " + request.responseCode, TAG);

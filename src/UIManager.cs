@@ -18,7 +18,7 @@ public class UIManager : SingletonPersistent<UIManager> {
 
     /// <summary>
     /// Parents by <see cref="MenuPosition"/>: menus under the background, pop-ups under the
-    /// foreground, and full-screen overlays (the intro) above both. An empty one is this object.
+    /// foreground, and full-screen overlays (the intro) above both.
     /// </summary>
     [Header("Parents")]
     public Transform backgroundParent;
@@ -27,8 +27,7 @@ public class UIManager : SingletonPersistent<UIManager> {
 
     /// <summary>
     /// Handed to each menu, which raises them as its show and hide animations start. Pop-ups get
-    /// their own pair, so listeners of the menus (e.g. the HUD) are not told of pop-ups. Any may be
-    /// left empty.
+    /// their own pair, so listeners of the menus (e.g. the HUD) are not told of pop-ups.
     /// </summary>
     [Header("Events")]
     public MenuTypeEvent PushMenuEvent;
@@ -53,10 +52,10 @@ public class UIManager : SingletonPersistent<UIManager> {
     /// <summary>
     /// Shows the menu of type. With isStack the menus on screen are hidden and the new one takes
     /// their place; without it the new one is shown over the current menu, which stays on screen
-    /// (e.g. the level select over the main menu) until a later stacking push or pop removes it.
-    /// With playAnimation false the switch is made at once, without the menus' show and hide
-    /// animations, for callers that already cover the screen with a transition. callback runs
-    /// once the new menu is shown and has focus.
+    /// (e.g. the loading menu over the menu it loads for) until a later stacking push or pop
+    /// removes it. With playAnimation false the switch is made at once, without the menus' show
+    /// and hide animations, for callers that already cover the screen with a transition. callback
+    /// runs once the new menu is shown and has focus.
     /// </summary>
     public void PushMenu(MenuType type, Action callback = null, bool isStack = true, bool playAnimation = true) {
         var menu = GetMenu(type, GetParent(MenuPosition.BACKGROUND));
@@ -128,11 +127,7 @@ public class UIManager : SingletonPersistent<UIManager> {
     /// </summary>
     public void ShowPopupNotification(string title, string description) {
         // The texts are set before the pop-up is shown, so its show animation already has them.
-        var popup = GetMenu(MenuType.POPUP_NOTIFICATION, GetParent(MenuPosition.FOREGROUND)) as PopupNotification;
-        if (popup == null) {
-            Logger.Error("POPUP_NOTIFICATION is not a PopupNotification", "[UIManager]");
-            return;
-        }
+        var popup = (PopupNotification)GetMenu(MenuType.POPUP_NOTIFICATION, GetParent(MenuPosition.FOREGROUND));
         popup.SetInfo(title, description);
         PushPopUp(MenuType.POPUP_NOTIFICATION);
     }
@@ -180,10 +175,6 @@ public class UIManager : SingletonPersistent<UIManager> {
     /// A short text shown over the game for a moment, e.g. "No internet connection".
     /// </summary>
     public void Notify(string content) {
-        if (notification == null) {
-            Logger.Warning("No Notification set for: " + content, "[UIManager]");
-            return;
-        }
         notification.ShowNotification(content);
     }
 
@@ -279,19 +270,14 @@ public class UIManager : SingletonPersistent<UIManager> {
     }
 
     private Transform GetParent(MenuPosition position) {
-        Transform parent;
         switch (position) {
             case MenuPosition.BACKGROUND:
-                parent = backgroundParent;
-                break;
+                return backgroundParent;
             case MenuPosition.FOREGROUND:
-                parent = foregroundParent;
-                break;
+                return foregroundParent;
             default:
-                parent = overlayParent;
-                break;
+                return overlayParent;
         }
-        return parent != null ? parent : transform;
     }
 
     /// <summary>

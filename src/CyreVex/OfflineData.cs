@@ -32,10 +32,6 @@ namespace CyreVex
         /// </summary>
         public static bool GetBool(string key, bool defaultValue)
         {
-            if (!PlayerPrefs.HasKey(key))
-            {
-                return defaultValue;
-            }
             return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
         }
 

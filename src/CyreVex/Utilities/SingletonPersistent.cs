@@ -38,13 +38,8 @@ namespace CyreVex.Utilities
             {
                 if (_instance == null)
                 {
-                    // AddComponent runs Awake at once, which sets _instance to the new component.
-                    var go = new GameObject(typeof(T).Name);
-                    var component = go.AddComponent<T>();
-                    if (_instance == null)
-                    {
-                        _instance = component;
-                    }
+                    // AddComponent runs Awake at once, which makes the new component the instance.
+                    new GameObject(typeof(T).Name).AddComponent<T>();
                 }
                 return _instance;
             }
@@ -52,7 +47,7 @@ namespace CyreVex.Utilities
 
         public virtual void Awake()
         {
-            if (_instance == null || _instance == this)
+            if (_instance == null)
             {
                 _instance = this as T;
                 DontDestroyOnLoad(this.gameObject);
