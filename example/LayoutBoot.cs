@@ -32,7 +32,6 @@ public static partial class Assets
             L.Set(GameInfo, f, v);
 
         ShopData = Get<ShopData>("ShopData");
-        ShopData.MAX_PICKER_COLORS = 4;
         ShopData.pickerItems = new List<int>();
         ShopData.colorItems = new List<ColorItem>();
         // name, colour, unlock target: the first colours free, then one per target group; exactly five VIP colours.
@@ -122,7 +121,7 @@ public static partial class Layout
     /// <summary>The first scene: Boot, the persistent managers and the UI canvas.</summary>
     static void BuildBoot()
     {
-        GameInfo info = Assets.GameInfo; SaveGameData data = Assets.SaveGameData; RoundInfo round = Assets.RoundInfo; ShopData shop = Assets.ShopData;
+        GameInfo info = Assets.GameInfo; SaveGameData data = Assets.SaveGameData; RoundInfo round = Assets.RoundInfo;
 
         // --- SO holder and the persistent managers (each its own root, kept across loads by its singleton) ---
         L.Add<SOHolder>(L.Obj("SOHolder"), ("roundInfo", round), ("MenuFocus", E<MenuTypeEvent>("MenuFocus")),
@@ -137,9 +136,7 @@ public static partial class Layout
         L.Add<ISMediation>(L.Obj("ISMediation"));
         var firebase = L.Add<FireBaseMgr>(L.Obj("FireBaseMgr"), ("MessageNotifyEvent", E<StringEvent>("MessageNotify")));
         L.Listen<BasicEventListener>(firebase.gameObject, E<BasicEvent>("InitFireBase"), firebase, nameof(FireBaseMgr.OnInitializeFireBaseMessenger));
-        var iap = L.Add<IAPHelper>(L.Obj("IAPHelper"), ("SubscriptionSuccessEvent", E<StringEvent>("SubscriptionSuccess")),
-            ("SubscriptionExpiredEvent", E<StringEvent>("SubscriptionExpired")), ("SubscriptionErrorEvent", E<BasicEvent>("SubscriptionError")),
-            ("ProductsLoadedEvent", E<BasicEvent>("ProductsLoaded")), ("ProductObtainedEvent", E<StringEvent>("ProductObtained")),
+        var iap = L.Add<IAPHelper>(L.Obj("IAPHelper"), ("ProductsLoadedEvent", E<BasicEvent>("ProductsLoaded")), ("ProductObtainedEvent", E<StringEvent>("ProductObtained")),
             ("ShowLoadingEvent", E<BoolEvent>("ShowLoading")), ("ProductIds", new List<string> { "com.cyrevex.draw.story.vipsub" }));
         L.Listen<StringEventListener>(iap.gameObject, E<StringEvent>("BuyItemPressed"), iap, nameof(IAPHelper.OnBuyItem));
         var sync = L.Add<SyncDataManager>(L.Obj("SyncDataManager"), ("saveGameData", data), ("gameInfo", info), ("DataConflictEvent", E<BasicEvent>("DataConflict")));
@@ -160,7 +157,7 @@ public static partial class Layout
         Transform popups = L.Child<RectTransform>(canvas, "Popups");
         Transform overlay = L.Child<RectTransform>(canvas, "Overlay");
         GameObject notification = L.Obj("Notification", canvas);
-        L.Clips(notification.AddComponent<Animator>());
+        notification.AddComponent<Animator>();
         L.Add<Notification>(notification, ("notificationText", L.Child<TextMeshProUGUI>(notification, "Text")));
         GameObject message = L.Obj("MessageNotify", canvas);
         message.AddComponent<Animator>();
@@ -182,16 +179,13 @@ public static partial class Layout
         L.Listen<BasicEventListener>(ui.gameObject, E<BasicEvent>("Rate"), ui, nameof(UIManager.PushPopUp), MenuType.POPUP_RATE);
 
         // --- scene singletons of the boot scene ---
-        var sub = L.Add<SubscriptionMgr>(L.Obj("SubscriptionMgr"), ("gameData", data));
-        L.Listen<StringEventListener>(sub.gameObject, E<StringEvent>("SubscriptionSuccess"), sub, nameof(SubscriptionMgr.OnSubscriptionSuccessful));
+        var sub = L.Add<SubscriptionMgr>(L.Obj("SubscriptionMgr"));
         L.Listen<StringEventListener>(sub.gameObject, E<StringEvent>("ProductObtained"), sub, nameof(SubscriptionMgr.OnSubscriptionSuccessful));
-        L.Listen<StringEventListener>(sub.gameObject, E<StringEvent>("SubscriptionExpired"), sub, nameof(SubscriptionMgr.OnSubscriptionExpired));
-        L.Listen<BasicEventListener>(sub.gameObject, E<BasicEvent>("SubscriptionError"), sub, nameof(SubscriptionMgr.OnSubscriptionError));
         L.Add<LocalPNMgr>(L.Obj("LocalPNMgr"), ("gameData", data), ("DailyRewardPN", Assets.DailyRewardPN), ("FullHeartsPN", Assets.FullHeartsPN));
         L.Add<LevelSpawner>(L.Obj("LevelSpawner"), ("CinematicEvent", E<StringEvent>("Cinematic")), ("roundInfo", round));
         L.Add<DrawingData>(L.Obj("DrawingData"), ("StorageException", E<BasicEvent>("StorageException")));
         GameObject rewards = L.Obj("RewardListener");
-        var reward = L.Add<RewardListener>(rewards, ("saveGameData", data), ("shopData", shop), ("roundInfo", round));
+        var reward = L.Add<RewardListener>(rewards, ("saveGameData", data), ("roundInfo", round));
         L.Listen<BasicEventListener>(rewards, E<BasicEvent>("LoginSuccess"), reward, nameof(RewardListener.OnLoginSuccess));
         L.Listen<StringEventListener>(rewards, E<StringEvent>("FriendsInvitedResponse"), reward, nameof(RewardListener.OnFriendsInvitedResponse));
         L.Listen<IntEventListener>(rewards, E<IntEvent>("HeartAddedAnim"), reward, nameof(RewardListener.OnHeartAddedEvent));

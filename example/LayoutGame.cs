@@ -23,7 +23,7 @@ public static partial class Layout
 
         // --- drawing and recognition (the module is switched on by the draw menu) ---
         GameObject drawing = L.Obj("DrawingModule");
-        var module = L.Add<DrawingModule>(drawing, ("cameraOffset", Vector2.zero), ("shopData", shop), ("gameData", data), ("roundInfo", round),
+        var module = L.Add<DrawingModule>(drawing, ("shopData", shop), ("gameData", data), ("roundInfo", round),
             ("StorageException", E<BasicEvent>("StorageException")), ("lineWidth", 0.1f), ("tolerantLine", 0.01f),
             ("CaptureImageEvent", E<RectEvent>("CaptureImage")), ("enabled", false));
         L.Listen<BasicEventListener>(drawing, E<BasicEvent>("ActiveDrawModule"), module, "set_enabled", true);
@@ -45,7 +45,7 @@ public static partial class Layout
 
         // --- round flow ---
         GameObject handler = L.Obj("GameHandler");
-        var game = L.Add<GameHandler>(handler, ("waitTime", 1f), ("SwitchCamera", E<BasicEvent>("SwitchCamera")));
+        var game = L.Add<GameHandler>(handler, ("SwitchCamera", E<BasicEvent>("SwitchCamera")));
         L.Listen<BasicEventListener>(handler, E<BasicEvent>("EndAnimationSequences"), game, nameof(GameHandler.OnEndAnimationSequence));
 
         GameObject cinematics = L.Obj("Cinematics");
@@ -62,7 +62,7 @@ public static partial class Layout
         GameObject character = L.Obj("Character");
         character.transform.position = new Vector3(0, 2.5f, 0);
         L.Add<Animator>(character);
-        L.Add<Character>(character, ("defaultTrigger", "idle"), ("autoTriggerDialog", true));
+        L.Add<Character>(character, ("autoTriggerDialog", true));
 
         GameObject board = L.Obj("WhiteBoard");
         L.Add<Animator>(board).AddClip("Show", "Show", 0.25f); board.GetComponent<Animator>().AddClip("Hide", "Hide", 0.25f);
@@ -96,8 +96,7 @@ public static partial class Layout
         GameObject tutorialTouch = L.Prefab("TutorialTouch");
         L.Add<TutorialTouch>(tutorialTouch);
         GameObject tutorialObj = L.Obj("Tutorial", canvas);
-        var tutorial = L.Add<Tutorial>(tutorialObj, ("roundInfo", round), ("TutorialPrefabs", new GameObject[] { tutorialTouch, null }),
-            ("StartTutorialEvent", new BasicEvent[0]));
+        var tutorial = L.Add<Tutorial>(tutorialObj, ("roundInfo", round), ("TutorialPrefabs", new GameObject[] { tutorialTouch, null }));
         L.Listen<MenuTypeEventListener>(tutorialObj, E<MenuTypeEvent>("MenuFocus"), tutorial, nameof(Tutorial.OnMenuFocus));
         // the dialog waiting for its tap starts the tutorial's first step (the tap hint); the draw menu's focus the next
         L.Listen<BasicEventListener>(tutorialObj, E<BasicEvent>("TextWaiting"), tutorial, nameof(Tutorial.OnStartNextStep));

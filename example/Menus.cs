@@ -177,7 +177,7 @@ public static class Menus
 
     static void Cinematic()
     {
-        MenuCinematic m = Menu<MenuCinematic>("MENU_CINEMATIC", ("DelayTimeForShowingSkip", 3f), ("gameData", Save));
+        MenuCinematic m = Menu<MenuCinematic>("MENU_CINEMATIC", ("gameData", Save));
         // Skip: the menu's flag, the controller's stop (SkipCinematic), and the end of the sequence so the result follows.
         Button skip = Btn(m.gameObject, "SkipButton", m, "OnSkipButtonPressed");
         L.Click(skip, L.Add<BasicEventDispatcher>(Go(skip.gameObject, "RaiseSkip"), ("RaiseEvent", Ev("SkipCinematic"))), "OnTriggerEvent");
@@ -206,8 +206,8 @@ public static class Menus
         GameObject g = m.gameObject;
         GameObject scroll = Ui(g, "Scroll");
         GameObject content = Ui(scroll, "Content");
-        EpisodesScroller es = L.Add<EpisodesScroller>(scroll, ("roundInfo", Round), ("gameData", Save), ("dotGroup", Ui(g, "Dots").transform),
-            ("dotItemPrefab", dot), ("speed", 0.5f));
+        EpisodesScroller es = L.Add<EpisodesScroller>(scroll, ("roundInfo", Round), ("dotGroup", Ui(g, "Dots").transform),
+            ("dotItemPrefab", dot));
         L.Set(m, "epsSroller", es);
         L.Set(m, "EpisodeParent", content.transform);
         Reg(m, "MENU_LEVEL_SELECT");
@@ -215,7 +215,7 @@ public static class Menus
 
     static void Loading()
     {
-        MenuLoading m = Menu<MenuLoading>("MENU_LOADING", ("MIN_LOADING_TIME", 1f));
+        MenuLoading m = Menu<MenuLoading>("MENU_LOADING");
         GameObject g = m.gameObject;
         L.Set(m, "progressBar", Bar(g, "ProgressBar", 600));
         L.Set(m, "progression", Tmp(g, "Progression"));
@@ -369,7 +369,6 @@ public static class Menus
         L.Click(gb, gift, "SetActive", true); L.Click(gb, inbox, "SetActive", false); L.Click(gb, p, "OnSendHeart");
         L.Click(ib, inboxTab, "SetActive", true); L.Click(ib, giftTab, "SetActive", false);
         L.Click(ib, inbox, "SetActive", true); L.Click(ib, gift, "SetActive", false); L.Click(ib, p, "OnGetHeart");
-        L.Click(ib, notify, "UpdateGiftNotification");
         L.Listen<BasicEventListener>(Go(badge, "OnGiftsChanged"), Ev("GiftsChanged"), notify, "UpdateGiftNotification");   // the badge follows the kept gifts
         Reg(p, "POPUP_GIFT");
     }
