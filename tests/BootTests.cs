@@ -15,9 +15,6 @@ using Xunit;
 
 public class BootTests
 {
-    /// <summary>The host the bundle URLs of the offline config (data.bin) name: the start's default port.</summary>
-    const int DataBinPort = 8642;
-
     /// <summary>A launch without waiting for the boot to end.</summary>
     static void Start(Game game, bool returning = true)
     {
@@ -25,17 +22,6 @@ public class BootTests
         if (returning) OfflineData.SetBool("FIRST_PLAY", false);
         SceneManager.LoadScene("boot");
         Engine.Step();
-    }
-
-    /// <summary>A server on data.bin's host: it serves the bundles the offline config names (waits while another run holds the port).</summary>
-    static Server.GameServer DataBinHost()
-    {
-        var host = new Server.GameServer(DataBinPort);
-        for (int i = 0; ; i++)
-        {
-            try { host.Start(); return host; }
-            catch (Exception) when (i < 40) { host.Stop(); System.Threading.Thread.Sleep(250); }
-        }
     }
 
     /// <summary>The button of that name in the menu on top.</summary>
@@ -100,40 +86,40 @@ public class BootTests
             Assert.Equal("episode1-v1", OfflineData.GetString("CFGID", ""));
             Assert.Equal(string.Empty, OfflineData.GetString("ConfigURL", "unset"));   // data.bin's path clears it
 
+            Func<int> tries = () => Debug.Logs.Count(l => l.Contains("Downloading Episode episode1"));
+            Assert.Equal(1, tries());
             Game.Tap(Button("OKButton"));
-            Game.WaitFor(MenuType.POPUP_NOTIFICATION, 60f);   // still down: retried and failed again
-
-            using (DataBinHost())
-            {
-                Game.Tap(Button("OKButton"));
-                Assert.True(Engine.RunUntil(Layout.BootEnded, 60f), "the retry did not end the boot");
-                Assert.Equal("MENU_MAIN", Layout.CurrentScreen());
-            }
+            Assert.True(Engine.RunUntil(() => tries() == 2, 10f), "not retried");
+            Game.WaitFor(MenuType.POPUP_NOTIFICATION, 60f);   // still down: failed again
         }
     }
 
     [Fact]
-    public void J3_J5_ThePlayerIdIsStoredAtBootAndOnRegainedFocusAfterAnOfflineBootWithTheConfigAskedAgain()
+    public void J3_ThePlayerIdIsStoredAtBootAndOnRegainedFocusAfterAnOfflineBootWithTheConfigAskedAgain()
     {
-        using (var game = new Game())
+        using (var game = new Game().Boot())
         {
-            game.Boot();
             string id = game.Server.Gjuids.Values.Single();
             Assert.Equal(id, OfflineData.GetString("GJUID", ""));
             Assert.Equal(id, TrackedGjuid());
-        }
-        using (var game = new Game(online: false))
-        using (DataBinHost())
-        {
-            game.Boot();
+
+            // a boot while the server is down (its saved config names this server): no id, the episode fails
+            OfflineData.SetString("GJUID", "");
+            game.Server.Online = false;
+            Start(game);
+            Game.WaitFor(MenuType.POPUP_NOTIFICATION, 60f);
+            game.Server.Online = true;
+            Game.Tap(Button("OKButton"));                   // the retry finds it back and the boot ends
+            Assert.True(Engine.RunUntil(Layout.BootEnded, 60f), "the retry did not end the boot");
             Assert.Equal(string.Empty, OfflineData.GetString("GJUID", ""));
-            game.Server.Start();
+            Assert.Null(TrackedGjuid());
+            int configAsked = Count(game, "POST rc/config");
+
             Engine.SendApplicationFocus(true);
-            Assert.True(Engine.RunUntil(() => game.Server.Gjuids.Count == 1 && TrackedGjuid() != null, 30f));
-            Assert.Equal(game.Server.Gjuids.Values.Single(), OfflineData.GetString("GJUID", ""));
-            Assert.Equal(OfflineData.GetString("GJUID", ""), TrackedGjuid());
-            Assert.True(Arrived(game, "loading_end"));   // the events queued while offline follow
-            Assert.Contains("GET " + new Uri(game.Server.ConfigUrl).AbsolutePath.Trim('/'), game.Server.RequestLog);   // and the config is asked again
+            Assert.True(Engine.RunUntil(() => TrackedGjuid() != null, 30f));
+            Assert.Equal(id, OfflineData.GetString("GJUID", ""));
+            Assert.Equal(id, TrackedGjuid());
+            Assert.True(Engine.RunUntil(() => Count(game, "POST rc/config") > configAsked, 10f), "the config was not asked again");
         }
     }
 

@@ -23,6 +23,7 @@ public sealed class Game : IDisposable
         Directory.CreateDirectory(DataDir);
         Server = new Server.GameServer(FreePort());
         if (online) Server.Start();
+        Application.systemLanguage = SystemLanguage.English;   // the device's language, not the machine's culture
         Facebook.Unity.FB.Reset();
         Firebase.Messaging.FirebaseMessaging.Reset();
         IronSource.Reset();

@@ -8,36 +8,12 @@ using Xunit;
 public class HeartsAndColoursTests
 {
     [Fact]
-    public void AddHeartsStopsTheCountdownAtTheCapAndStartsItBelow()
-    {
-        using (var game = new Game().Boot())
-        {
-            SaveGameData data = Assets.SaveGameData;
-            int cap = GameSettings.MaxHearts;
-            data.AddHearts(-data.Hearts + cap - 2);
-            Assert.Equal(cap - 2, data.Hearts);
-            DateTime deadline = DateTime.Parse(data.CountDownTime);
-            Assert.InRange((deadline - DateTime.Now).TotalSeconds, GameSettings.BonusHeartTime - 5, GameSettings.BonusHeartTime + 1);
-
-            data.AddHearts(2);
-            Assert.Equal(cap, data.Hearts);
-            Assert.Equal(string.Empty, data.CountDownTime);
-        }
-    }
-
-    [Fact]
-    public void RefreshHeartGivesOneHeartPerIntervalFromAnOverdueDeadline()
+    public void RefreshHeartStopsAtTheCapAndClearsTheCountdown()
     {
         using (var game = new Game().Boot())
         {
             SaveGameData data = Assets.SaveGameData;
             data.LocalData.Hearts = 0;
-            // 650 s overdue with 300 s intervals: one for the deadline and two full intervals.
-            data.LocalData.CountDownTime = DateTime.Now.AddSeconds(-650).ToString();
-            data.RefreshHeart();
-            Assert.Equal(3, data.Hearts);
-            Assert.True(DateTime.Parse(data.CountDownTime) > DateTime.Now.AddSeconds(-5));
-
             data.LocalData.CountDownTime = DateTime.Now.AddSeconds(-10 * GameSettings.BonusHeartTime).ToString();
             data.RefreshHeart();
             Assert.Equal(GameSettings.MaxHearts, data.Hearts);

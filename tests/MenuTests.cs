@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using CyreVex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -35,16 +36,21 @@ public class MenuTests
         {
             SaveGameData data = Assets.SaveGameData;
             HeartHUD hud = Game.Find<HeartHUD>();
-            // away for one interval and 10 s past a deadline: two hearts, the next one 290 s ahead
+            // away for one interval and 10 s past a deadline: two hearts, the next one two intervals after that deadline
             data.LocalData.Hearts = 1;
             data.LocalData.CountDownTime = DateTime.Now.AddSeconds(-GameSettings.BonusHeartTime - 10).ToString();
+            DateTime next = DateTime.Parse(data.LocalData.CountDownTime).AddSeconds(2 * GameSettings.BonusHeartTime);
+            DateTime before = DateTime.Now;
             Resume();
+            DateTime after = DateTime.Now;
             Assert.Equal(3, data.Hearts);
             Assert.Equal("<color=#000000>3</color>/" + GameSettings.MaxHearts, hud.HeartInfo.text);
-            Assert.Matches("^Next heart in 4:(49|50)$", hud.Description.text);
-            string shown = hud.Description.text;
+            Match shown = Regex.Match(hud.Description.text, @"^Next heart in (\d+):(\d\d)$");
+            Assert.True(shown.Success, hud.Description.text);
+            int left = int.Parse(shown.Groups[1].Value) * 60 + int.Parse(shown.Groups[2].Value);
+            Assert.InRange(left, (int)(next - after).TotalSeconds, (int)(next - before).TotalSeconds);   // read between the two
             Engine.Run(3.5f);
-            Assert.Equal(shown.Replace(":49", ":46").Replace(":50", ":47"), hud.Description.text);
+            Assert.Equal($"Next heart in {(left - 3) / 60}:{(left - 3) % 60:00}", hud.Description.text);
 
             UIManager.Instance.PushPopUp(MenuType.POPUP_HEARTS);
             Game.WaitFor(MenuType.POPUP_HEARTS);
@@ -98,6 +104,7 @@ public class MenuTests
         {
             Assert.Equal(1, Assets.SaveGameData.RetentionDay);        // the first main menu counts as a day
             OfflineData.SetString("RETENTION_DAY", DateTime.Now.AddMinutes(-1).ToString());
+            DateTime before = DateTime.Now;
             game.Launch();                                           // the next day's launch ends on the unlock popup
             SceneManager.LoadScene("boot");
             Assert.True(Engine.RunUntil(() => Game.Find<UIManager>() != null && Game.Current is PopupUnlocked, 60f));
@@ -105,7 +112,7 @@ public class MenuTests
             Assert.Equal(5, Assets.ShopData.unlockedItem.itemIndex);
             Assert.Equal(2, Assets.SaveGameData.RetentionDay);
             DateTime next = DateTime.Parse(OfflineData.GetString("RETENTION_DAY", ""));
-            Assert.Equal(DateTime.Today.AddDays(1).AddHours(12), next);
+            Assert.Contains(next, new[] { before, DateTime.Now }.Select(t => t.Date.AddDays(1).AddHours(12)));   // the day the game read
 
             game.Boot();                                             // the same day: nothing moves
             Assert.Equal(2, Assets.SaveGameData.RetentionDay);
@@ -157,6 +164,8 @@ public class MenuTests
             data.LocalData.Hearts = 2;
             DateTime next = DateTime.Now.AddSeconds(100);
             data.LocalData.CountDownTime = next.ToString();
+            DateTime mark = new DateTime(2031, 5, 6, 12, 0, 0);
+            OfflineData.SetString("RETENTION_DAY", mark.ToString());
             Engine.SendApplicationPause(true);
 
             var scheduled = Device.LocalNotifications.Scheduled;
@@ -167,7 +176,7 @@ public class MenuTests
             Assert.Equal(DateTime.Parse(next.ToString()).AddSeconds(2 * GameSettings.BonusHeartTime).AddMinutes(30), full.Time);
             var daily = scheduled.Single(n => n.Id == "PN_DAILY_REWARD_TITLE");
             Assert.Equal("A new day, a new color!", daily.Title);
-            Assert.Equal(DateTime.Today.AddDays(1).AddHours(12), daily.Time);
+            Assert.Equal(mark, daily.Time);                             // at the saved next-day mark
 
             Engine.SendApplicationPause(false);
             Assert.Empty(scheduled);
@@ -299,21 +308,17 @@ public class MenuTests
     [Fact]
     public void TheDeviceLanguageIsUsedUntilAChoiceIsSavedAndAnUnknownIdShowsItself()
     {
-        SystemLanguage device = Application.systemLanguage;
-        try
+        using (var game = new Game())
         {
             Application.systemLanguage = SystemLanguage.Vietnamese;
-            using (var game = new Game().Boot())
-            {
-                Assert.Equal("VN", Localization.Instance.CurrentLanguage);
-                Assert.Equal("Ngày mới, màu mới!", Localization.GetTextWithID("PN_DAILY_REWARD_TITLE"));
-                Assert.Equal("NO_SUCH_TEXT", Localization.GetTextWithID("NO_SUCH_TEXT"));
-                OfflineData.SetString("LANGUAGE", "EN");
-                game.Boot();
-                Assert.Equal("A new day, a new color!", Localization.GetTextWithID("PN_DAILY_REWARD_TITLE"));
-            }
+            game.Boot();
+            Assert.Equal("VN", Localization.Instance.CurrentLanguage);
+            Assert.Equal("Ngày mới, màu mới!", Localization.GetTextWithID("PN_DAILY_REWARD_TITLE"));
+            Assert.Equal("NO_SUCH_TEXT", Localization.GetTextWithID("NO_SUCH_TEXT"));
+            OfflineData.SetString("LANGUAGE", "EN");
+            game.Boot();
+            Assert.Equal("A new day, a new color!", Localization.GetTextWithID("PN_DAILY_REWARD_TITLE"));
         }
-        finally { Application.systemLanguage = device; }
     }
 
     [Fact]

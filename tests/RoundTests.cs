@@ -270,7 +270,7 @@ public class RoundTests
             StringEvent predict = Assets.Get<StringEvent>("Predict");
             string prompt = Prediction;
             var guesses = new HashSet<string>();
-            for (int i = 0; i < 200; i++) { predict.Raise("light bulb"); guesses.Add(Prediction); }
+            for (int i = 0; i < 2000 && guesses.Count < 18; i++) { predict.Raise("light bulb"); guesses.Add(Prediction); }   // picked at random
             Assert.Equal(Enumerable.Range(1, 18).Select(i => string.Format(Text($"AI_TEXT_{i:00}"), "light bulb")).ToHashSet(), guesses);
 
             Engine.Run(3f);

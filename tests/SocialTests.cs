@@ -318,7 +318,8 @@ public class SocialTests
             using (var game = new Game().Boot())
             {
                 OfflineData.SetString("GIFT_SENT_IDS", "100002846501379,100006519237480,100001937264058");
-                OfflineData.SetString("GIFT_TODAY", DateTime.Now.AddDays(-daysAgo).ToShortDateString());
+                // a full moment, not the date alone the game writes: today's date would turn a day old at midnight mid-test
+                OfflineData.SetString("GIFT_TODAY", DateTime.Now.AddDays(-daysAgo).ToString());
                 LogIn(game);
                 Transform gifts = Game.Named(Open(MenuType.POPUP_GIFT).transform, "GiftContent");
                 Until(() => Game.Named(gifts, "Content").childCount == 3, "friends not listed");
