@@ -85,6 +85,9 @@ public class Boot : SingletonPersistent<Boot> {
 
     private void Start() {
         FBManager.Instance.FBAppActive(() => { TrackingManager.Instance.SendEvent("open", null); });
+        // Check if player is premium
+        // (before the hearts are refilled, since their cap reads it)
+        SubscriptionMgr.Instance.Initialize();
         // Must load before the boot coroutine starts, because the coroutine reads
         // gameData.LevelsUnlock to pick the episode.
         gameData.LoadLocal();
@@ -125,9 +128,6 @@ public class Boot : SingletonPersistent<Boot> {
             IsInternetConnected = isConnected;
         }, shouldLoop: false);
 
-        // Check if player is premium
-        SubscriptionMgr.Instance.Initialize();
-        
         if (SubscriptionMgr.Instance.IsVipMember)
             ISMediation.Instance.TurnOffAds();
 

@@ -176,8 +176,13 @@ public class SocialTests
             Game.WaitFor(MenuType.MENU_MAIN);
             Assert.Equal(GameSettings.MaxHearts + GameSettings.MaxVIPHearts, Assets.SaveGameData.Hearts);
 
+            // closed with 3 hearts, back when all are due: the launch refills up to the VIP cap
+            Assets.SaveGameData.LocalData.Hearts = 3;
+            Assets.SaveGameData.LocalData.CountDownTime = DateTime.Now.AddSeconds(-20 * GameSettings.BonusHeartTime).ToString();
+            Assets.SaveGameData.SaveLocal();
             game.Boot();
             Assert.True(SubscriptionMgr.Instance.IsVipMember);
+            Assert.Equal(GameSettings.MaxHearts + GameSettings.MaxVIPHearts, Assets.SaveGameData.Hearts);
             Assert.False(IronSource.Agent.BannerVisible);
         }
     }
