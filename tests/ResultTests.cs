@@ -55,7 +55,7 @@ public class ResultTests
         Engine.Run(3f);
         Game.Stroke(new Vector2(540, 900));
         Game.WaitFor(MenuType.MENU_DRAW);
-        Game.Stroke(new Vector2(300, 700), new Vector2(700, 700), new Vector2(700, 1100), new Vector2(300, 1100), new Vector2(300, 700));
+        Game.Stroke(new Vector2(300, 700), new Vector2(702, 700), new Vector2(702, 1100), new Vector2(300, 1100), new Vector2(300, 700));   // an odd-width capture
         Assets.Get<BoolEvent>("Result").Raise(true);
     }
 
@@ -164,7 +164,7 @@ public class ResultTests
     {
         using (var game = new Game().Boot())
         {
-            ResultAt(0);
+            Texture drawing = ResultAt(0).picture.texture;
             Tap("HomeButton");
             Reach(MenuType.MENU_MAIN);
             OpenLevelSelect();
@@ -186,6 +186,14 @@ public class ResultTests
             Reach(MenuType.MENU_INGAME);
             Assert.Equal(0, Assets.RoundInfo.CurrentLevel);
             Assert.Equal(hearts - 1, Assets.SaveGameData.Hearts);
+
+            // the next launch reads the drawing back from book.img at its saved size, in the cell and in the popup
+            game.Boot();
+            OpenLevelSelect();
+            Assert.Equal((drawing.width, drawing.height), (Cell(0).imgDraw.texture.width, Cell(0).imgDraw.texture.height));
+            Game.Tap(Cell(0).GetComponent<Button>());
+            Reach(MenuType.POPUP_SETTINGS);
+            Assert.Equal((drawing.width, drawing.height), (Assets.RoundInfo.ShareImage.width, Assets.RoundInfo.ShareImage.height));
         }
     }
 

@@ -97,7 +97,9 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             bool alpha = m_Format != TextureFormat.RGB24;
-            var builder = BigGustave.PngBuilder.Create(m_Width, m_Height, alpha);
+            // Always RGBA (opaque without alpha): for an RGB image of few colours the library picks a palette whose rows
+            // come out a byte short at odd widths, which no reader opens. The engine loads any PNG as RGBA too.
+            var builder = BigGustave.PngBuilder.Create(m_Width, m_Height, true);
             for (int y = 0; y < m_Height; y++)
             {
                 int row = m_Height - 1 - y; // PNG rows go top-down
