@@ -61,7 +61,10 @@ public static partial class Assets
         RoundInfo = Get<RoundInfo>("RoundInfo");
 
         LanguageData = Get<LanguageData>("LanguageData");
-        LanguageData.infos = new List<LanguageInfo> { Language("EN"), Language("VN") };
+        LanguageData.fallbackFont = Get<TMP_FontAsset>("FallbackFont");
+        // the codes Localization maps the device language to; JP, ZH and KO load their font from a streaming-assets bundle
+        LanguageData.infos = new List<LanguageInfo> { Language("EN"), Language("VN"), Language("KO", true), Language("FR"),
+            Language("ZH", true), Language("JP", true), Language("SP") };
 
         DailyRewardPN = Get<LocalNotificationGJ>("DailyRewardPN");
         DailyRewardPN.AlertTitleID = "PN_DAILY_REWARD_TITLE"; DailyRewardPN.AlertDescriptionID = "PN_DAILY_REWARD_TEXT";
@@ -69,9 +72,14 @@ public static partial class Assets
         FullHeartsPN.AlertTitleID = "PN_FULL_HEARTS_TITLE"; FullHeartsPN.AlertDescriptionID = "PN_FULL_HEARTS_TEXT";
     }
 
-    static LanguageInfo Language(string code) => new LanguageInfo {
-        Name = code, VeryLargeFontSize = 90, LargeFontSize = 70, MediumFontSize = 56, MediumSmallFontSize = 48,
+    /// <summary>A language's entry; with fontBundle its font asset and outline material come from StreamingAssets/Fonts/&lt;code&gt;.</summary>
+    static LanguageInfo Language(string code, bool fontBundle = false) => new LanguageInfo {
+        Name = code, bundlePath = fontBundle ? "Fonts/" + code.ToLower() : "",
+        fontPath = fontBundle ? FontPath(code) + ".asset" : "", outlineMaterialPath = fontBundle ? FontPath(code) + " Outline.mat" : "",
+        VeryLargeFontSize = 90, LargeFontSize = 70, MediumFontSize = 56, MediumSmallFontSize = 48,
         SmallFontSize = 40, VerySmallFontSize = 32, sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)) };
+
+    static string FontPath(string code) => "Assets/Fonts/" + code + "/" + code + " SDF";
 }
 
 public static partial class Layout

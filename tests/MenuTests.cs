@@ -322,6 +322,44 @@ public class MenuTests
     }
 
     [Fact]
+    public void AFrenchDeviceBootsInFrenchAndJapaneseLoadsItsFontBundleAndText()
+    {
+        using (var game = new Game())
+        {
+            Application.systemLanguage = SystemLanguage.French;
+            game.Launch();
+            OfflineData.SetBool("FIRST_PLAY", false);
+            SceneManager.LoadScene("boot");
+            var shown = new HashSet<string>();
+            Assert.True(Engine.RunUntil(() =>
+            {
+                MenuLoading loading = Game.Find<MenuLoading>();
+                if (loading != null) shown.Add(loading.DownloadStatus.text);
+                return Layout.BootEnded();
+            }, 120f), "the boot did not end:\n" + string.Join("\n", Debug.Logs));
+            Assert.Contains("Chargement de l'épisode 1...", shown);
+            Assert.Equal("MENU_MAIN", Layout.CurrentScreen());
+
+            MenuItem main = Game.Current;
+            Tap(Game.Find<HUD>(), "SettingsButton");
+            Game.WaitFor(MenuType.POPUP_SETTINGS);
+            Tap(Game.Current, "LanguageButton");
+            Game.WaitFor(MenuType.POPUP_LANGUAGE);
+            Transform content = ((PopupLanguages)Game.Current).Content;
+            Assert.Equal(7, content.childCount);
+            Game.Tap(content.GetChild(5).GetComponent<Button>());                  // JP
+            Assert.True(Engine.RunUntil(() => main == null && Game.Current is PopupSettings, 10f));   // the menus dropped and made again
+            LanguageInfo jp = Localization.Instance.CurrentLanguageInfo;
+            Assert.Equal("JP", jp.Name);
+            Assert.Equal("jp sdf", jp.RegularFont.name);
+            Assert.Contains(Assets.LanguageData.fallbackFont, jp.RegularFont.fallbackFontAssets);
+            Assert.Equal("TextMeshPro/Distance Field", jp.OutlineMaterial.shader.name);
+            Assert.Equal("TextMeshPro/Distance Field", jp.RegularMaterial.shader.name);
+            Assert.Equal("次のハートまで{0}", Localization.GetTextWithID("NEXT_HEART"));
+        }
+    }
+
+    [Fact]
     public void MutedMusicKeepsItsVolumeAndSoundSettingsNotSavedByAPauseAreLost()
     {
         using (var game = new Game().Boot())
