@@ -89,6 +89,7 @@ public static partial class Layout
     {
         L.ResetState();
         Assets.Create(apiBaseUrl);
+        Facebook.Unity.FB.PictureBaseUrl = apiBaseUrl;              // the players' pictures are on the game server
         SceneManager.Register("boot", () => L.Scene(BuildBoot));
         SceneManager.Register("game", () => L.Scene(BuildGame));
         for (int episode = 1; episode <= 20; episode++)

@@ -131,6 +131,9 @@ public class SocialTests
             MenuItem popup = Open(MenuType.POPUP_GIFT);
             Transform gifts = Game.Named(popup.transform, "GiftContent");
             Until(() => Game.Named(gifts, "Content").childCount == 3, "friends not listed");
+            RawImage picture = Game.Named(Game.Named(gifts, "Content").GetChild(0), "Avatar").GetComponent<RawImage>();
+            Until(() => picture.texture != null, "no picture from the game server");
+            Assert.Equal(50, picture.texture.width);
             Tap(Game.Named(gifts, "Content").GetChild(0), "Button");
             Tap(gifts, "SendAllButton");
             Until(() => game.Server.Messages.Count(m => m.FromFacebookId == Me) == 3, "hearts not sent");

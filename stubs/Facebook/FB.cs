@@ -17,9 +17,9 @@ namespace Facebook.Unity
     public static class FB
     {
         // Where the player data is read from (a JSON object {"player": user, "friends": [user...]}, user = {"id","name","picture"}).
-        static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "Facebook", "players.json");
-        // A picture given as a relative path in the data file is resolved against this address.
-        static readonly string PictureBaseUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8642") + "/";
+        internal static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "Facebook", "players.json");
+        // Host: a picture given as a relative path in the data file is resolved against this address (the game server's, which serves them).
+        public static string PictureBaseUrl;
         // Host: the next login is cancelled by the player (then the flag clears).
         public static bool CancelNextLogin;
         // Host: every app event logged (ActivateApp logs fb_mobile_activate_app).

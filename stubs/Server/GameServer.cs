@@ -19,7 +19,8 @@ namespace Server
     /// The game's server. Routes (relative to <see cref="BaseUrl"/>, matched on the path):
     /// tracking/connect, player/auth, rc/config, config/&lt;hash&gt;.json, tracking/event, rc/build,
     /// player/push/registration, player/data/fetch|save, player/lb, player/score/save|info|add|change,
-    /// player/message/send|fetch|read, bundles/&lt;name&gt;. Anything else: 404.
+    /// player/message/send|fetch|read, bundles/&lt;name&gt;, and the pictures of the sign-in stand-in's players (the relative
+    /// paths of Facebook/players.json, a blank image each). Anything else: 404.
     /// </summary>
     public class GameServer : IDisposable
     {
@@ -45,6 +46,8 @@ namespace Server
         private readonly List<string> requestLog = new List<string>();
         private int nextMessageId = 1;
         private string configJson;
+        private readonly HashSet<string> picturePaths;
+        private static readonly byte[] BlankPicture = BigGustave.PngBuilder.Create(50, 50, true).Save();
 
         public GameServer(int port)
         {
@@ -52,6 +55,9 @@ namespace Server
             BaseUrl = "http://127.0.0.1:" + port + "/";
             var configPath = Path.Combine(DataDir, "config.json");
             configJson = File.Exists(configPath) ? File.ReadAllText(configPath) : null;
+            using (var players = JsonDocument.Parse(File.ReadAllText(Facebook.Unity.FB.DataFile)))
+                picturePaths = new HashSet<string>(players.RootElement.GetProperty("friends").EnumerateArray().Append(players.RootElement.GetProperty("player"))
+                    .Select(p => p.GetProperty("picture").GetString().Trim('/')));
         }
 
         string DataDir { get; }
@@ -273,6 +279,8 @@ namespace Server
             }
             if (path.StartsWith("bundles/", StringComparison.Ordinal) && method == "GET")
                 return Bundle(path);
+            if (picturePaths.Contains(path) && method == "GET")
+                return new Reply(200, "image/png", BlankPicture);
             return NotFound(path);
         }
 
