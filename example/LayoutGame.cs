@@ -27,7 +27,10 @@ public static partial class Layout
             ("StorageException", E<BasicEvent>("StorageException")), ("lineWidth", 0.1f), ("tolerantLine", 0.01f),
             ("CaptureImageEvent", E<RectEvent>("CaptureImage")), ("enabled", false));
         L.Listen<BasicEventListener>(drawing, E<BasicEvent>("ActiveDrawModule"), module, "set_enabled", true);
-        L.Listen<BasicEventListener>(drawing, E<BasicEvent>("DeactiveDrawModule"), module, "set_enabled", false);
+        // Switching off clears the board (OnDisable: ResetAll) also when the module is already off: the result and the
+        // replay popup draw on it after the draw menu's hide switched it off, and switch it off again when they hide.
+        var off = L.Listen<BasicEventListener>(drawing, E<BasicEvent>("DeactiveDrawModule"), module, "set_enabled", true);
+        L.On(off, "Response", module, "set_enabled", false);
         L.Listen<BasicEventListener>(drawing, E<BasicEvent>("EraseButton"), module, nameof(DrawingModule.EraseButtonPressed));
         L.Listen<PointsInfoListener>(drawing, E<PointsInfoEvent>("AutoDrawing"), module, nameof(DrawingModule.OnAutoDrawEventRaise));
         L.Listen<StringEventListener>(drawing, E<StringEvent>("OtherDrawing"), module, nameof(DrawingModule.OnOtherDrawEventRaise));

@@ -51,12 +51,18 @@ public class ResultTests
 
     static void DrawRound()
     {
+        ToDrawMenu();
+        Game.Stroke(new Vector2(300, 700), new Vector2(702, 700), new Vector2(702, 1100), new Vector2(300, 1100), new Vector2(300, 700));   // an odd-width capture
+        Assets.Get<BoolEvent>("Result").Raise(true);
+    }
+
+    /// <summary>From the level's start: the dialog typed out, a tap, the draw menu up.</summary>
+    static void ToDrawMenu()
+    {
         Reach(MenuType.MENU_INGAME);
         Engine.Run(3f);
         Game.Stroke(new Vector2(540, 900));
         Game.WaitFor(MenuType.MENU_DRAW);
-        Game.Stroke(new Vector2(300, 700), new Vector2(702, 700), new Vector2(702, 1100), new Vector2(300, 1100), new Vector2(300, 700));   // an odd-width capture
-        Assets.Get<BoolEvent>("Result").Raise(true);
     }
 
     static ResultMenu ResultAt(int level)
@@ -168,7 +174,6 @@ public class ResultTests
             Tap("HomeButton");
             Reach(MenuType.MENU_MAIN);
             OpenLevelSelect();
-            foreach (LineRenderer line in UnityEngine.Object.FindObjectsOfType<LineRenderer>()) line.gameObject.SetActive(false);
 
             Game.Tap(Cell(0).GetComponent<Button>());
             Reach(MenuType.POPUP_SETTINGS);
@@ -186,6 +191,8 @@ public class ResultTests
             Reach(MenuType.MENU_INGAME);
             Assert.Equal(0, Assets.RoundInfo.CurrentLevel);
             Assert.Equal(hearts - 1, Assets.SaveGameData.Hearts);
+            ToDrawMenu();
+            Assert.Equal(0, LineRenderersPool.Instance.CountActive);                // the replayed strokes are gone
 
             // the next launch reads the drawing back from book.img at its saved size, in the cell and in the popup
             game.Boot();

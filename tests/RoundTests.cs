@@ -65,9 +65,17 @@ public class RoundTests
     {
         Game.WaitFor(MenuType.MENU_MAIN);
         Game.Tap(Btn("PlayButton"));
+        ToDrawMenu();
+    }
+
+    /// <summary>From the level's start: the dialog typed out, a tap, the draw menu up.</summary>
+    static void ToDrawMenu()
+    {
         Game.WaitFor(MenuType.MENU_INGAME);
         Dialog dialog = Game.Find<Dialog>();
-        Assert.True(Engine.RunUntil(() => dialog.waitingIcon.activeSelf, 20f), "the dialog did not finish typing");
+        // the tap hint of an earlier level stays up until this level's text starts typing
+        Assert.True(Engine.RunUntil(() => !dialog.waitingIcon.activeSelf, 20f) && Engine.RunUntil(() => dialog.waitingIcon.activeSelf, 20f),
+            "the dialog did not finish typing");
         Touch();
         Game.WaitFor(MenuType.MENU_DRAW);
     }
@@ -203,6 +211,29 @@ public class RoundTests
     }
 
     // ---- the rules they rest on -------------------------------------------------------------------------------------
+
+    [Fact]
+    public void TheNextRoundAfterTheResultStartsOnACleanBoardAndCapturesAndSavesOnlyItsOwnStrokes()
+    {
+        using (var game = new Game().Boot())
+        {
+            StartRound();
+            Draw("book");
+            Game.WaitFor(MenuType.MENU_RESULT, 30f);
+            Engine.Run(5f);                                        // the result draws another player's book
+            Assert.NotEqual(0, LineRenderersPool.Instance.CountActive);
+            Game.Tap(Btn("NextButton"));
+            ToDrawMenu();
+            Assert.Equal(0, LineRenderersPool.Instance.CountActive);
+
+            var captured = new List<int>();                         // strokes on the board at each capture
+            On<TextureEventListener, Texture2D>("PredictTexture", t => captured.Add(LineRenderersPool.Instance.CountActive));
+            Draw("clock");
+            Assert.Equal(Enumerable.Range(1, Sample("clock").Count), captured);
+            Assert.True(Engine.RunUntil(() => File.Exists(Path.Combine(game.DataDir, "clock.points")), 30f));
+            Assert.Equal(Sample("clock").Count, JsonUtility.FromJson<PointsInfo>(File.ReadAllText(Path.Combine(game.DataDir, "clock.points"))).data.Count);
+        }
+    }
 
     [Fact]
     public void TheCapturedSquareIs64PixelsWithInkOnTheStrokesAndWhiteElsewhere()
