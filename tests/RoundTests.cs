@@ -230,8 +230,9 @@ public class RoundTests
             On<TextureEventListener, Texture2D>("PredictTexture", t => captured.Add(LineRenderersPool.Instance.CountActive));
             Draw("clock");
             Assert.Equal(Enumerable.Range(1, Sample("clock").Count), captured);
-            Assert.True(Engine.RunUntil(() => File.Exists(Path.Combine(game.DataDir, "clock.points")), 30f));
-            Assert.Equal(Sample("clock").Count, JsonUtility.FromJson<PointsInfo>(File.ReadAllText(Path.Combine(game.DataDir, "clock.points"))).data.Count);
+            string points = Path.Combine(game.DataDir, "clock.points");
+            Assert.True(Engine.RunUntil(() => File.Exists(points), 30f));
+            Assert.Equal(Sample("clock").Count, JsonUtility.FromJson<PointsInfo>(File.ReadAllText(points)).data.Count);
         }
     }
 
