@@ -239,10 +239,9 @@ public class AssetBundleMgr : SingletonPersistent<AssetBundleMgr>
             {
                 var crData = bundle.LoadAsset<TextAsset>(itemName);
                 Logger.Info("Done loading", string.Format("[{0}]", "FakeDrawing"));
-                // If the named asset is missing, the callback never fires, so callers waiting on
-                // it stall.
-                if (crData != null && callbackDone != null)
-                    callbackDone(crData.text);
+                // A missing asset answers empty, as the other failures do.
+                if (callbackDone != null)
+                    callbackDone(crData != null ? crData.text : string.Empty);
                 bundle.Unload(true);
             }
             else if (callbackDone != null)

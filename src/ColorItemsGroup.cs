@@ -41,7 +41,7 @@ public class ColorItemsGroup : MonoBehaviour
         {
             return;
         }
-        colorItems = new ColorItem[shopData.colorItems.Count - 5];
+        colorItems = new ColorItem[shopData.colorItems.FindAll(c => c.targetGroup != TargetGroup.VIP_MEMBER).Count];
 
         for (int i = 0, cnt = shopData.colorItems.Count; i < cnt; i++)
         {

@@ -67,6 +67,8 @@ public class Dialog : SingletonMonoBehavior<Dialog>
     private System.Collections.IEnumerator StartRunningText(System.Action callback)
     {
         Content.text = string.Empty;
+        // Set before the wait, so a request made before Show is dropped too.
+        isInTextRunning = true;
 
         // Text starts typing only once Show has made the dialog visible, checked every timeSpeed
         // seconds.
@@ -74,8 +76,6 @@ public class Dialog : SingletonMonoBehavior<Dialog>
         {
             yield return new WaitForSeconds(timeSpeed);
         }
-
-        isInTextRunning = true;
 
         if(waitingIcon.activeSelf) { waitingIcon.SetActive(false); }
         
@@ -100,9 +100,9 @@ public class Dialog : SingletonMonoBehavior<Dialog>
                     {
                         if (c.Equals('<'))
                         {
-                            // Reads the 5 characters after '<' to classify the tag. This needs at
-                            // least 5 characters left in the string.
-                            string tagContent = currentContent.Substring(curosr, 5);
+                            // Reads up to 5 characters after '<' to classify the tag; fewer when
+                            // the tag ends the string.
+                            string tagContent = currentContent.Substring(curosr, Mathf.Min(5, currentContent.Length - curosr));
 
                             // Opening color or size tags raise the nesting depth and closing tags
                             // lower it. The tag run continues until the brackets balance and no

@@ -281,10 +281,10 @@ public class DrawingModule : MonoBehaviour {
                 
                 pointEntry.points = new List<Vector2>();
 
-                //Append data
+                //Append data, with the camera offset removed as AutoDraw adds it back
                 for (int j = 0, length = points.Length; j < length; j++)
                 {
-                    pointEntry.points.Add(new Vector2(points[j].x, points[j].y));
+                    pointEntry.points.Add(new Vector2(points[j].x - cameraOffset.x, points[j].y - cameraOffset.y));
                 }
                 info.data.Add(pointEntry);
             }
@@ -337,6 +337,8 @@ public class DrawingModule : MonoBehaviour {
         if (InputWrapper.GetTouchDown(0))
         {
             isTouchDown = true;
+            // Each stroke gets its own stylus width curve.
+            curve = null;
 
             colorList.Add(gameData.ColorIndex);
 

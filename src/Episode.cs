@@ -30,7 +30,8 @@ public class Episode : MonoBehaviour
         // SetSaveGameData must be called before Initialize, because gameData is read here.
         int currentLevelUnlock = gameData.LevelsUnlock;
 
-        for (int i = 0; i < MAX_LEVEL; i++)
+        // A last, partial episode gets only the levels it holds.
+        for (int i = 0; i < MAX_LEVEL && (episodeIndex * MAX_LEVEL) + i < GameSettings.Levels.Count; i++)
         {
             // Global level index. For example, episode 2 (zero-based) with i=5 gives level 45.
             int levelIndex = (episodeIndex * MAX_LEVEL) + i;

@@ -26,12 +26,11 @@ public class EpisodesScroller : MonoBehaviour
     private void Awake()
     {
         scrollRect = GetComponent<ScrollRect>();
-        // Both operands are ints, so the division truncates before CeilToInt. For example, 45
-        // levels gives 2 episodes and the last 5 levels get no page.
-        maxItems = Mathf.CeilToInt(GameSettings.Levels.Count / maxLevelsPerEpisode);
+        // A last, partial episode gets its own page. For example, 45 levels gives 3 pages.
+        maxItems = Mathf.CeilToInt(GameSettings.Levels.Count / (float)maxLevelsPerEpisode);
         // Normalized scroll distance between neighbouring pages. With 5 pages it is 0.25. A single
-        // page would divide by zero here.
-        spaceBetween = 1f / (maxItems - 1);
+        // page counts as one step, so its position stays 0.
+        spaceBetween = 1f / Mathf.Max(maxItems - 1, 1);
         // Overscroll is allowed up to half a page past either end.
         halfSpaceBetween = spaceBetween / 2;
         InitializeDots();

@@ -102,6 +102,9 @@ public class FBManager : SingletonPersistent<FBManager> {
             SyncDataManager.Instance.ForceSynchronizeData(true);
 
             FB.LogOut();
+            // The next login may be another account.
+            currentUser = null;
+            friendsList.Clear();
             LogoutSuccessEvent.Raise();
 
             //delete FBUID

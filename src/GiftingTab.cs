@@ -154,9 +154,8 @@ public class GiftingTab : MonoBehaviour
                 item.ItemID = frind.Id;
                 item.ButtonCallback = OnSendGiftPressed;
                 item.ButtonText.text = Localization.GetTextWithID("UI_SEND");
-                // Matching uses substring search on the joined ID string, so an ID contained
-                // inside a longer sent ID also counts as sent.
-                item.button.gameObject.SetActive(!SentIds.Contains(frind.Id));
+                // Matching is on whole IDs of the comma-joined string.
+                item.button.gameObject.SetActive(!("," + SentIds + ",").Contains("," + frind.Id + ","));
                 item.SetEven(index++ % 2 == 0);
                 frind.RequestAvatar((Texture2D tex) =>
                 {
@@ -164,7 +163,7 @@ public class GiftingTab : MonoBehaviour
                 });
                 item.gameObject.SetActive(true);
 
-                if (!SentIds.Contains(frind.Id))
+                if (!("," + SentIds + ",").Contains("," + frind.Id + ","))
                 {
                     totalAvailableGift++;
                 }
@@ -238,7 +237,7 @@ public class GiftingTab : MonoBehaviour
             // IDs.
             if (poolItems[i].gameObject.activeSelf)
             {
-                if (!SentIds.Contains(poolItems[i].ItemID))
+                if (!("," + SentIds + ",").Contains("," + poolItems[i].ItemID + ","))
                 {
                     ids += string.IsNullOrEmpty(ids) ? poolItems[i].ItemID : string.Format(",{0}", poolItems[i].ItemID);
                     poolItems[i].button.gameObject.SetActive(false);

@@ -43,19 +43,20 @@ public class GiftsInboxTab : MonoBehaviour
 
         SingletonPersistent<Messenger>.Instance.FetchGifts(SingletonPersistent<FBManager>.Instance.GetUserID(), (bool result) =>
         {
-            // EmptyObject is shown when the fetch fails or the fetch returns zero gifts.
+            // EmptyObject is shown when the fetch fails or no gift is from a friend.
             if (result && SingletonPersistent<Messenger>.Instance.GiftCount > 0)
             {
-                EmptyObject.SetActive(false);
+                // Stays shown until a gift from a friend is listed.
+                EmptyObject.SetActive(true);
 
                 SingletonPersistent<Messenger>.Instance.ForEachGift((MessageInfo gift) =>
                 {
                     var friend = SingletonPersistent<FBManager>.Instance.GetFriend(gift.fromFacebookId);
                     // Gifts from senders not found among the user's friends are skipped, with only
-                    // a warning logged. If every gift is skipped, the list is left empty but
-                    // EmptyObject stays hidden.
+                    // a warning logged.
                     if (friend != null)
                     {
+                        EmptyObject.SetActive(false);
                         GiftItem item = GetItem();
                         item.ItemID = gift.messageId;
                         item.ButtonCallback = OnCollectGiftPressed;

@@ -350,12 +350,13 @@ public class ISMediation : SingletonPersistent<ISMediation>
     private void TriggerRewardedLoadedCallback()
     {
         Logger.Important(message: "TriggerRewardedLoadedCallback", tag: "[IronSource Mediation]");
-        // The count is read once, so listeners added during this loop are not called until the
-        // next availability event.
-        for (int i = 0, j = rewardedVideoLoadedCallback.Count; i < j; i++)
+        // A copy is walked, so listeners added or removed during this loop do not change it;
+        // added ones are called from the next availability event.
+        var callbacks = new List<Action>(rewardedVideoLoadedCallback);
+        for (int i = 0, j = callbacks.Count; i < j; i++)
         {
             Logger.Important(message: "TriggerRewardedLoadedCallback At : " + i, tag: "[IronSource Mediation]");
-            rewardedVideoLoadedCallback[i]();
+            callbacks[i]();
         }
     }
     public bool IsRewardedVideoReady()

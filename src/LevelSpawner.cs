@@ -53,8 +53,9 @@ public class LevelSpawner : SingletonMonoBehavior<LevelSpawner>
 		if (activeLevelIndex != level)
 		{
 			UnloadLevel();
-			activeLevelIndex = level;
 			currentLevel = Instantiate(GetLevelPrefab(GameSettings.Levels[level - 1].Prefab));
+			// Recorded once the level exists, so a failed load is tried again.
+			activeLevelIndex = level;
 			currentLevel.transform.SetParent(transform, false);
 		}
 	}

@@ -142,6 +142,8 @@ public class Localization : SingletonPersistent<Localization>
     {
         if (!curLanguage.Equals(language) || forceLoad)
         {
+            // A load still running is dropped, so it cannot fill in the new language's fonts.
+            StopAllCoroutines();
             CleanCurrentLanguage();
             OfflineData.SetString("LANGUAGE", language);
             curLanguageInfo = languageData.GetLanguageInfo(language);

@@ -28,7 +28,7 @@ public class PopupReplay : PopupItem
 
     public override MenuType GetMenuType()
     {
-        return MenuType.POPUP_SETTINGS;
+        return MenuType.POPUP_REPLAY;
     }
 
     /// <summary>
@@ -62,11 +62,13 @@ public class PopupReplay : PopupItem
         // The file name is the item name lowercased and trimmed, with spaces turned into
         // underscores. For example, "Red Car" becomes "red_car.points".
         string filePath = Path.Combine(Application.persistentDataPath, $"{itemName.ToLower().Trim().Replace(" ", "_")}.points");
+        // An item without a points file replays nothing, not the last item's strokes.
+        pointsInfo = null;
         if (File.Exists(filePath))
         {
             try
             {
-                // A parse failure is only logged and leaves pointsInfo as it was.
+                // A parse failure is only logged and leaves nothing to replay.
                 pointsInfo = JsonUtility.FromJson<PointsInfo>(File.ReadAllText(filePath));
             }
             catch (Exception ex)

@@ -93,6 +93,7 @@ public class PopupShare : PopupItem
             CyreVex.Logger.Error(e.Message, "[NativeShare]");
             hasException = true;
         }
+        Destroy(screenShot);
 
 		yield return new WaitForSeconds(0.25f);
 

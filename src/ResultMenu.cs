@@ -248,7 +248,7 @@ public class ResultMenu : MenuItem {
 
         if (gameData.Hearts > 0)
         {
-            TrackingManager.Instance.SendEvent("press_next_button", null);
+            TrackingManager.Instance.SendEvent("press_replay_button", null);
             if (gameData.LevelsUnlock > GameSettings.AdsLevel)
             {
                 ISMediation.Instance.ShowInterstitial(delegate

@@ -29,12 +29,12 @@ public class RewardListener : MonoBehaviour
     public void OnFriendsInvitedResponse(string friendsIds)
     {
 
-        string[] friends = friendsIds.Split(',');
+        string[] friends = friendsIds.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
         int newFriends = 0;
         for (int i = 0, count = friends.Length; i < count; i++)
         {
-            if (!saveGameData.FriendsInvited.Contains(friends[i]))
+            if (!("-" + saveGameData.FriendsInvited + "-").Contains("-" + friends[i] + "-"))
             {
                 newFriends++;
                 saveGameData.AddInvitedFriend(friends[i]);

@@ -77,9 +77,8 @@ public class SaveGameData : ScriptableObject
             gameData.FriendsInvited = ID;
             return;
         }
-        // IDs are joined with "-"; the Contains check is a substring test, so an ID inside a
-        // longer stored ID counts as present.
-        if(!gameData.FriendsInvited.Contains(ID))
+        // IDs are joined with "-"; only a whole stored ID counts as present.
+        if(!("-" + gameData.FriendsInvited + "-").Contains("-" + ID + "-"))
             gameData.FriendsInvited += "-"+ ID;
     }
     #region Save/Load

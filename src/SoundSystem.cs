@@ -98,13 +98,13 @@ public class SoundSystem : SingletonPersistent<SoundSystem>
     public void OnMusicVolumeChange(float value)
     {
         setting.musicVolume = value;
-        Mixer.SetFloat(MUSIC_VOLUME, processMixerValue(setting.musicVolume));
+        Mixer.SetFloat(MUSIC_VOLUME, processMixerValue(setting.musicEnabled ? setting.musicVolume : 0));
     }
 
     public void OnSFXVolumeChange(float value)
     {
         setting.sfxVolume = value;
-        Mixer.SetFloat(SFX_VOLUME, processMixerValue(setting.sfxVolume));
+        Mixer.SetFloat(SFX_VOLUME, processMixerValue(setting.sfxEnabled ? setting.sfxVolume : 0));
     }
 
     /// <summary>

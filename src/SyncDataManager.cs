@@ -89,6 +89,7 @@ public class SyncDataManager : SingletonPersistent<SyncDataManager> {
             yield return request.SendWebRequest();
 
             if (request.isNetworkError || request.isHttpError) {
+                isWaitingForSyncData = false;
                 Logger.Error("FetchData Error: " + request.error);
             }
             else {

@@ -21,10 +21,10 @@ public sealed class Game : IDisposable
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
+        Facebook.Unity.FB.Reset();                             // before the server reads the players' file
         Server = new Server.GameServer(FreePort());
         if (online) Server.Start();
         Application.systemLanguage = SystemLanguage.English;   // the device's language, not the machine's culture
-        Facebook.Unity.FB.Reset();
         Firebase.Messaging.FirebaseMessaging.Reset();
         IronSource.Reset();
         Tenjin.Reset();

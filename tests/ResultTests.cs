@@ -154,7 +154,7 @@ public class ResultTests
             Assert.Null(Cell(3).imgDraw.texture);
 
             Game.Tap(Cell(4).GetComponent<Button>());
-            Reach(MenuType.POPUP_SETTINGS);                                      // PopupReplay reports itself as POPUP_SETTINGS
+            Reach(MenuType.POPUP_REPLAY);
             Assert.IsType<PopupReplay>(Game.Current);
             Tap("CloseButton");
             Reach(MenuType.MENU_LEVEL_SELECT);
@@ -176,7 +176,7 @@ public class ResultTests
             OpenLevelSelect();
 
             Game.Tap(Cell(0).GetComponent<Button>());
-            Reach(MenuType.POPUP_SETTINGS);
+            Reach(MenuType.POPUP_REPLAY);
             var replay = (PopupReplay)Game.Current;
             Assert.Equal("1", replay.levelText.text);
             Assert.True(Assets.RoundInfo.ShareImage.width > 1);
@@ -199,7 +199,7 @@ public class ResultTests
             OpenLevelSelect();
             Assert.Equal((drawing.width, drawing.height), (Cell(0).imgDraw.texture.width, Cell(0).imgDraw.texture.height));
             Game.Tap(Cell(0).GetComponent<Button>());
-            Reach(MenuType.POPUP_SETTINGS);
+            Reach(MenuType.POPUP_REPLAY);
             Assert.Equal((drawing.width, drawing.height), (Assets.RoundInfo.ShareImage.width, Assets.RoundInfo.ShareImage.height));
         }
     }
@@ -365,7 +365,7 @@ public class ResultTests
             Tap("CloseButton");
             Reach(MenuType.MENU_LEVEL_SELECT);
             Game.Tap(Cell(4).GetComponent<Button>());                            // a drawn level costs no heart
-            Reach(MenuType.POPUP_SETTINGS);
+            Reach(MenuType.POPUP_REPLAY);
             Assert.IsType<PopupReplay>(Game.Current);
         }
     }

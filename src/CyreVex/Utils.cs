@@ -42,7 +42,7 @@ namespace CyreVex
 
             try
             {
-                using (FileStream stream = File.Open(dataPath, FileMode.OpenOrCreate))
+                using (FileStream stream = File.Open(dataPath, FileMode.Create))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
                     bf.Serialize(stream, data);

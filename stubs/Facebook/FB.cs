@@ -17,7 +17,9 @@ namespace Facebook.Unity
     public static class FB
     {
         // Where the player data is read from (a JSON object {"player": user, "friends": [user...]}, user = {"id","name","picture"}).
-        internal static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "Facebook", "players.json");
+        static readonly string DefaultDataFile = Path.Combine(AppContext.BaseDirectory, "Facebook", "players.json");
+        // Host: another file signs the next login in as another account.
+        public static string DataFile = DefaultDataFile;
         // Host: a picture given as a relative path in the data file is resolved against this address (the game server's, which serves them).
         public static string PictureBaseUrl;
         // Host: the next login is cancelled by the player (then the flag clears).
@@ -38,6 +40,7 @@ namespace Facebook.Unity
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
             CancelNextLogin = false;
+            DataFile = DefaultDataFile;
             AppEvents.Clear();
             player = null;
             friends = null;
@@ -91,6 +94,7 @@ namespace Facebook.Unity
                 }
                 else
                 {
+                    LoadData();
                     var token = new AccessToken("EAAG" + Guid.NewGuid().ToString("N"), (string)player["id"], DateTime.Now.AddDays(60));
                     AccessToken.CurrentAccessToken = token;
                     raw = Json.Serialize(new Dictionary<string, object> {
