@@ -303,6 +303,15 @@ public class MenuTests
             Game.WaitFor(MenuType.MENU_MAIN);
             Assert.Equal(1, Assets.SaveGameData.ColorIndex);         // the picker's first colour is drawn with
         }
+        using (var game = new Game().Boot())
+        {
+            ShopData shop = Assets.ShopData;
+            shop.colorItems.Last().targetGroup = TargetGroup.WATCH_STORY;   // four VIP colours
+            Tap(Game.Find<HUD>(), "PlusButton");
+            Game.WaitFor(MenuType.POPUP_ITEMS);
+            List<ShopItem> cells = ((PopupItems)Game.Current).colorItemsGroup.Content.Cast<Transform>().Select(t => t.GetComponent<ShopItem>()).ToList();
+            Assert.Equal(shop.colorItems.Where(c => c.targetGroup != TargetGroup.VIP_MEMBER).Select(c => c.ID), cells.Select(c => c.ID).OrderBy(id => id));
+        }
     }
 
     [Fact]

@@ -112,6 +112,11 @@ public class ResultTests
             Assert.False(string.IsNullOrWhiteSpace(result.ResultPhrase.text) || result.ResultPhrase.text.StartsWith("ENDING_PHRASE"));
             Assert.Equal(1, Assets.SaveGameData.LevelsUnlock);
 
+            string sample = null;                                                // an item the sample bundle lacks answers empty
+            AssetBundleMgr.Instance.GetDrawingData("no_such_item", text => sample = text);
+            Assert.True(Engine.RunUntil(() => sample != null, 10f), "no answer for a missing sample drawing");
+            Assert.Equal("", sample);
+
             Tap("NextButton");
             Reach(MenuType.MENU_INGAME);
             Assert.Equal(1, Assets.RoundInfo.CurrentLevel);
@@ -170,6 +175,7 @@ public class ResultTests
     {
         using (var game = new Game().Boot())
         {
+            Game.Find<DrawingModule>().cameraOffset = new Vector2(0.5f, 0.25f);
             Texture drawing = ResultAt(0).picture.texture;
             Tap("HomeButton");
             Reach(MenuType.MENU_MAIN);
@@ -185,6 +191,10 @@ public class ResultTests
             Assert.Single(drawn);
             PointsInfo saved = JsonUtility.FromJson<PointsInfo>(File.ReadAllText(Path.Combine(game.DataDir, "book.points")));
             Assert.Equal(saved.data[0].points.Count, drawn[0].positionCount);
+            var replayed = new Vector3[drawn[0].positionCount];
+            drawn[0].GetPositions(replayed);
+            Vector3 start = Camera.main.WorldToScreenPoint(replayed[0]);
+            Assert.Equal((300f, 700f), ((float)Math.Round(start.x), (float)Math.Round(start.y)));   // where the stroke began, offset or not
 
             int hearts = Assets.SaveGameData.Hearts;
             Tap("RedrawButton");
@@ -195,12 +205,20 @@ public class ResultTests
             Assert.Equal(0, LineRenderersPool.Instance.CountActive);                // the replayed strokes are gone
 
             // the next launch reads the drawing back from book.img at its saved size, in the cell and in the popup
+            File.Copy(Path.Combine(game.DataDir, "book.img"), Path.Combine(game.DataDir, "clock.img"));   // a drawing without its points
             game.Boot();
             OpenLevelSelect();
             Assert.Equal((drawing.width, drawing.height), (Cell(0).imgDraw.texture.width, Cell(0).imgDraw.texture.height));
             Game.Tap(Cell(0).GetComponent<Button>());
             Reach(MenuType.POPUP_REPLAY);
             Assert.Equal((drawing.width, drawing.height), (Assets.RoundInfo.ShareImage.width, Assets.RoundInfo.ShareImage.height));
+
+            Tap("CloseButton");
+            Reach(MenuType.MENU_LEVEL_SELECT);
+            Game.Tap(Cell(1).GetComponent<Button>());
+            Reach(MenuType.POPUP_REPLAY);
+            Engine.Run(1f);
+            Assert.Equal(0, LineRenderersPool.Instance.CountActive);            // not the book's strokes
         }
     }
 
@@ -337,6 +355,23 @@ public class ResultTests
             Assert.False(Game.Find<CinematicController>().cinematicCamera.gameObject.activeSelf);
             Engine.Run(4f);
             Assert.IsType<ResultMenu>(Game.Current);
+        }
+    }
+
+    [Fact]
+    public void APartialLastEpisodeGetsItsPageAndOnlyItsLevels()
+    {
+        using (var game = new Game())
+        {
+            JsonNode config = JsonNode.Parse(game.Server.ConfigJson);
+            JsonArray levels = config["LevelsInfo"].AsArray();
+            for (int i = 20; i < 45; i++) levels.Add(levels[i % 20].DeepClone());
+            game.Server.ConfigJson = config.ToJsonString();
+            game.Boot();
+            OpenLevelSelect();
+            Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<Episode>().Length);
+            Assert.Equal(45, UnityEngine.Object.FindObjectsOfType<LevelItem>().Length);
+            Assert.Equal(3, Game.Named(Game.Current.transform, "Dots").childCount);
         }
     }
 

@@ -280,6 +280,49 @@ public class RoundTests
     }
 
     [Fact]
+    public void EachStylusStrokeGetsAWidthCurveOfItsOwnPoints()
+    {
+        using (var game = new Game().Boot())
+        {
+            StartRound();
+            StylusStroke(new Vector2(300, 800), new Vector2(400, 850), new Vector2(500, 900));
+            StylusStroke(new Vector2(300, 1100), new Vector2(400, 1150), new Vector2(500, 1200), new Vector2(600, 1250));
+            Assert.Equal(3, LineRenderersPool.Instance.Pools[0].widthCurve.length);
+            Assert.Equal(4, LineRenderersPool.Instance.Pools[1].widthCurve.length);   // a key a point, none of the first stroke's
+        }
+    }
+
+    static void StylusStroke(params Vector2[] points)
+    {
+        for (int i = 0; i <= points.Length; i++)
+        {
+            TouchPhase phase = i == 0 ? TouchPhase.Began : i == points.Length ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = points[Math.Min(i, points.Length - 1)], phase = phase,
+                type = TouchType.Stylus, pressure = 0.5f, maximumPossiblePressure = 1f });
+            Engine.Step();
+        }
+        Input.SetTouches();
+        Engine.Step();
+    }
+
+    [Fact]
+    public void ATagClosingTheDialogsTextIsTypedWholeAndTheTapStillClosesIt()
+    {
+        using (var game = new Game().Boot())
+        {
+            Dialog dialog = Game.Find<Dialog>();
+            int closed = 0;
+            dialog.SetContent("Draw it <b>now</b>", () => closed++);
+            dialog.Show(Vector3.zero);
+            Assert.True(Engine.RunUntil(() => !dialog.waitingIcon.activeSelf, 5f) && Engine.RunUntil(() => dialog.waitingIcon.activeSelf, 20f),
+                "the text stopped typing at the closing tag");
+            Assert.Equal("Draw it <b>now</b>", dialog.Content.text);
+            Touch();
+            Assert.Equal(1, closed);
+        }
+    }
+
+    [Fact]
     public void TheLastCatalogItemIsRecognisedOnItsLevel()
     {
         using (var game = new Game().Boot())

@@ -71,6 +71,12 @@ public class SocialTests
             Assert.Equal("", OfflineData.GetString("FBUID", "?"));
             Assert.False(Game.Named(settings.transform, "DisconnectButton").gameObject.activeSelf);
             Until(() => game.Server.EventNames.Contains("fb_logout"), "logout not tracked");
+
+            FB.DataFile = System.IO.Path.Combine(game.DataDir, "other.json");   // another account signs in on this device
+            System.IO.File.WriteAllText(FB.DataFile, "{\"player\": {\"id\": \"100009999999999\", \"name\": \"Ada Lowe\", \"picture\": \"fb/avatar/" + Noah + ".png\"}, \"friends\": []}");
+            LogIn(game);
+            Assert.Equal("Ada Lowe", FBManager.Instance.GetUserName());
+            Assert.Equal("100009999999999", OfflineData.GetString("FBUID", ""));
         }
     }
 
@@ -118,6 +124,17 @@ public class SocialTests
             data.AddHearts(1);
             Engine.SendApplicationFocus(false);
             Until(() => game.Server.GetPlayerData(Me) == data.GetJSON(), "data not saved on focus loss");
+
+            Tap(Open(MenuType.POPUP_SETTINGS), "DisconnectButton");              // a login whose fetch fails still saves later
+            Engine.Run(1f);
+            game.Server.Online = false;
+            Tap(Open(MenuType.POPUP_CONNECT), "FacebookLoginButton");
+            Until(() => FB.IsLoggedIn, "no login");
+            Engine.Run(2f);
+            game.Server.Online = true;
+            data.AddHearts(1);
+            Engine.SendApplicationFocus(false);
+            Until(() => game.Server.GetPlayerData(Me) == data.GetJSON(), "data not saved after a failed fetch");
         }
     }
 
@@ -207,8 +224,14 @@ public class SocialTests
             MenuItem popup = Open(MenuType.POPUP_HEARTS);
             Button video = Game.Named(popup.transform, "RewardedVideoButton").GetComponent<Button>();
             Assert.True(video.interactable);
+            Action once = null;                                                  // a listener that leaves when called
+            once = () => ISMediation.Instance.UnRegisterRewardedLoadedCallback(once);
+            int loaded = 0;
+            ISMediation.Instance.RegisterRewardedLoadedCallback(once);
+            ISMediation.Instance.RegisterRewardedLoadedCallback(() => loaded++);
             Game.Tap(video);
             Until(() => data.Hearts == hearts + 1, "no heart for the video");
+            Until(() => loaded == 1, "the next video's listeners not all told");
             Assert.Single(IronSource.Agent.ShownRewardedVideos);
 
             Tap(popup, "CloseButton");
