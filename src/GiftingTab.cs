@@ -154,8 +154,8 @@ public class GiftingTab : MonoBehaviour
                 item.ItemID = frind.Id;
                 item.ButtonCallback = OnSendGiftPressed;
                 item.ButtonText.text = Localization.GetTextWithID("UI_SEND");
-                // Matching is on whole IDs of the comma-joined string.
-                item.button.gameObject.SetActive(!("," + SentIds + ",").Contains("," + frind.Id + ","));
+                bool isSent = IsSentToday(frind.Id);
+                item.button.gameObject.SetActive(!isSent);
                 item.SetEven(index++ % 2 == 0);
                 frind.RequestAvatar((Texture2D tex) =>
                 {
@@ -163,7 +163,7 @@ public class GiftingTab : MonoBehaviour
                 });
                 item.gameObject.SetActive(true);
 
-                if (!("," + SentIds + ",").Contains("," + frind.Id + ","))
+                if (!isSent)
                 {
                     totalAvailableGift++;
                 }
@@ -180,6 +180,14 @@ public class GiftingTab : MonoBehaviour
                 isWait = true;
             }
         });
+    }
+
+    /// <summary>
+    /// Matching is on whole IDs of the comma-joined string.
+    /// </summary>
+    private bool IsSentToday(string id)
+    {
+        return ("," + SentIds + ",").Contains("," + id + ",");
     }
 
     private void ResetFriendItems()
@@ -237,7 +245,7 @@ public class GiftingTab : MonoBehaviour
             // IDs.
             if (poolItems[i].gameObject.activeSelf)
             {
-                if (!("," + SentIds + ",").Contains("," + poolItems[i].ItemID + ","))
+                if (!IsSentToday(poolItems[i].ItemID))
                 {
                     ids += string.IsNullOrEmpty(ids) ? poolItems[i].ItemID : string.Format(",{0}", poolItems[i].ItemID);
                     poolItems[i].button.gameObject.SetActive(false);

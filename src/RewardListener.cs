@@ -34,7 +34,7 @@ public class RewardListener : MonoBehaviour
         int newFriends = 0;
         for (int i = 0, count = friends.Length; i < count; i++)
         {
-            if (!("-" + saveGameData.FriendsInvited + "-").Contains("-" + friends[i] + "-"))
+            if (!saveGameData.IsFriendInvited(friends[i]))
             {
                 newFriends++;
                 saveGameData.AddInvitedFriend(friends[i]);

@@ -70,6 +70,14 @@ public class SaveGameData : ScriptableObject
         get { return gameData.FriendsInvited; }
     }
 
+    /// <summary>
+    /// IDs are joined with "-"; only a whole stored ID counts as present.
+    /// </summary>
+    public bool IsFriendInvited(string ID)
+    {
+        return ("-" + gameData.FriendsInvited + "-").Contains("-" + ID + "-");
+    }
+
     public void AddInvitedFriend(string ID)
     {
         if (string.IsNullOrEmpty(gameData.FriendsInvited))
@@ -77,8 +85,7 @@ public class SaveGameData : ScriptableObject
             gameData.FriendsInvited = ID;
             return;
         }
-        // IDs are joined with "-"; only a whole stored ID counts as present.
-        if(!("-" + gameData.FriendsInvited + "-").Contains("-" + ID + "-"))
+        if(!IsFriendInvited(ID))
             gameData.FriendsInvited += "-"+ ID;
     }
     #region Save/Load
