@@ -174,7 +174,7 @@ public class Boot : SingletonPersistent<Boot> {
         if (levelIndex >= GameSettings.Levels.Count) levelIndex = GameSettings.Levels.Count - 1;
 
         // Get Episode
-        int episode = Mathf.FloorToInt((levelIndex / 20)) + 1;
+        int episode = Mathf.FloorToInt(levelIndex / Episode.MAX_LEVEL) + 1;
         // Integer division puts indices 0 to 19 in episode 1 and 20 to 39 in episode 2, so index
         // 45 gives episode 3.
         bool isEpisodeReady = false;

@@ -5,7 +5,7 @@ using TMPro;
 public class Episode : MonoBehaviour
 {
     /// <summary>
-    /// Levels per episode. EpisodesScroller keeps its own copy of 20, so both values must match.
+    /// Levels per episode.
     /// </summary>
     public const int MAX_LEVEL = 20;
     public TextMeshProUGUI Title;

@@ -12,7 +12,7 @@ public class EpisodesScroller : MonoBehaviour
     public GameObject dotItemPrefab;
     public float speed = 0.5f;
 
-    private const int maxLevelsPerEpisode = 20;
+    private const int maxLevelsPerEpisode = Episode.MAX_LEVEL;
     private ScrollRect scrollRect;
     private int itemIndex;
     private int nextIndex;

@@ -38,7 +38,7 @@ public class MenuLevel : MenuItem
             var canvasRect = GameObject.Find("Canvas").GetComponent<RectTransform>();
             // Each episode holds up to 20 levels, a last partial one included, and the count is
             // capped by the banner array so every episode index has a banner.
-            int episodeCount = Mathf.Min(Mathf.CeilToInt(GameSettings.Levels.Count / 20f), episodeBanner.Length);
+            int episodeCount = Mathf.Min(Mathf.CeilToInt(GameSettings.Levels.Count / (float)Episode.MAX_LEVEL), episodeBanner.Length);
             Episode episode;
             RectTransform episodeRect;
             for (int i = 0; i < episodeCount; i++)

@@ -103,7 +103,7 @@ public class PopupReplay : PopupItem
 
             // Episodes hold 20 levels and are numbered from 1. For example, zero-based level 45 is
             // in episode 3.
-            int episode = Mathf.FloorToInt((roundInfo.CurrentLevel / 20)) + 1;
+            int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / Episode.MAX_LEVEL) + 1;
 
             // The episode is checked before the level loads; the transition starts only in the
             // callback.

@@ -30,7 +30,7 @@ public class PopupShare : PopupItem
 
     void OnEnable()
     {
-        EndGamePhrase.text = Localization.GetTextWithID(string.Format("ENDING_PHRASE_{0:00}", Random.Range(1, 60)));
+        EndGamePhrase.text = Localization.GetTextWithID(string.Format("ENDING_PHRASE_{0:00}", Random.Range(1, GameSettings.MAX_ENDING_PHRASE)));
         picture.texture = roundInfo.ShareImage;
         ItemName.text = roundInfo.ShareItemName;
 

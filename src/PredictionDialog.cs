@@ -80,13 +80,13 @@ public class PredictionDialog : MonoBehaviour
     {
         // The int overload of Random.Range excludes its upper bound, so only BINGO_01 and BINGO_02
         // are picked.
-        return Localization.GetTextWithID(string.Format("AI_TEXT_BINGO_{0:00}", Random.Range(1,3)));
+        return Localization.GetTextWithID(string.Format("AI_TEXT_BINGO_{0:00}", Random.Range(1, GameSettings.MAX_CORRECT_TEXTS)));
     }
 
     public string GetGuessingText()
     {
         // This picks from AI_TEXT_01 to AI_TEXT_18; 19 is never chosen.
-        return Localization.GetTextWithID(string.Format("AI_TEXT_{0:00}", Random.Range(1,19)));
+        return Localization.GetTextWithID(string.Format("AI_TEXT_{0:00}", Random.Range(1, GameSettings.MAX_AI_TEXTS)));
     }
 
 }

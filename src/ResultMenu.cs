@@ -156,7 +156,7 @@ public class ResultMenu : MenuItem {
 
     void UpdateEndingPhrases()
     {
-        ResultPhrase.text = Localization.GetTextWithID(string.Format("ENDING_PHRASE_{0:00}", Random.Range(1, 60)));
+        ResultPhrase.text = Localization.GetTextWithID(string.Format("ENDING_PHRASE_{0:00}", Random.Range(1, GameSettings.MAX_ENDING_PHRASE)));
     }
 
     void OnDisable()
@@ -187,7 +187,7 @@ public class ResultMenu : MenuItem {
         if (nextLevelAvailable)
         {
             roundInfo.SetLevel(roundInfo.CurrentLevel + 1);
-            int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / 20) + 1;
+            int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / Episode.MAX_LEVEL) + 1;
 
             UIManager.Instance.StartCheckingEpisode(episode, delegate
             {
@@ -295,7 +295,7 @@ public class ResultMenu : MenuItem {
         if (roundInfo.CurrentLevel + 1 < GameSettings.Levels.Count)
         {
             roundInfo.SetLevel(roundInfo.CurrentLevel + 1);
-            int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / 20) + 1;
+            int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / Episode.MAX_LEVEL) + 1;
 
             UIManager.Instance.StartCheckingEpisode(episode, delegate
             {

@@ -69,7 +69,7 @@ public class RewardListener : MonoBehaviour
 
         // Twenty levels per episode. The int division truncates first, so level 39 gives episode 2
         // and level 40 gives episode 3.
-        int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / 20) + 1;
+        int episode = Mathf.FloorToInt(roundInfo.CurrentLevel / Episode.MAX_LEVEL) + 1;
         CyreVex.Utilities.SingletonPersistent<UIManager>.Instance.StartCheckingEpisode(episode, () =>
         {
             CyreVex.Utilities.SingletonMonoBehavior<Transition>.Instance.TriggerTransitionIn(()=> {

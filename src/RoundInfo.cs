@@ -87,14 +87,14 @@ public class RoundInfo : ScriptableObject
 	public string GetCurrentCinematicScene()
 	{
         // Uses the same 20-per-episode rule as the episode check. Index 0–19 gives "episode1".
-        return string.Format("episode{0}", (currentLevel / 20) + 1);
+        return string.Format("episode{0}", (currentLevel / Episode.MAX_LEVEL) + 1);
 	
 	}
 
 	public bool HasEntranceAnimation()
 	{
 		// True on indices 20, 40, … — the first level of each episode after the first.
-		return currentLevel > 0 && currentLevel % 20 == 0;
+		return currentLevel > 0 && currentLevel % Episode.MAX_LEVEL == 0;
 	}
 
 	public string GetCurrentCinematicValue()

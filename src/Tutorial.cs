@@ -37,7 +37,7 @@ public class Tutorial : MonoBehaviour
         if (disableTutorial)
         {
             // Setting the step to MAX_STEPS makes every later OnStartNextStep return at once.
-            currentStep = 2;
+            currentStep = MAX_STEPS;
             return;
         }
 
@@ -48,7 +48,7 @@ public class Tutorial : MonoBehaviour
         }
         else
         {
-            currentStep = 2;
+            currentStep = MAX_STEPS;
         }
     }
 
