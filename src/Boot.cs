@@ -84,7 +84,7 @@ public class Boot : SingletonPersistent<Boot> {
     }
 
     private void Start() {
-        FBManager.Instance.FBAppActive(() => { TrackingManager.Instance.SendEvent("open", null); });
+        FBManager.Instance.FBAppActive(() => { TrackingManager.Instance.SendEvent(EventsDef.OPEN, null); });
         // Check if player is premium
         // (before the hearts are refilled, since their cap reads it)
         SubscriptionMgr.Instance.Initialize();
@@ -112,7 +112,7 @@ public class Boot : SingletonPersistent<Boot> {
     /// </summary>
     IEnumerator StartLoadingGame() {
         
-        TrackingManager.Instance.SendEvent("loading_start", null);
+        TrackingManager.Instance.SendEvent(EventsDef.LOADING_START, null);
         
         DateTime startLoadingTime = DateTime.Now;
         
@@ -139,7 +139,7 @@ public class Boot : SingletonPersistent<Boot> {
         Localization.Instance.Initialize();
 
         // Check if we have saved a flag to be updated later
-        if (OfflineData.ContainsKey("FIRST_INIT_FIREBASE")) InitFireBaseEvent.Raise();
+        if (OfflineData.ContainsKey(SaveString.FIRST_INIT_FIREBASE)) InitFireBaseEvent.Raise();
 
         if (IsInternetConnected) {
 
@@ -153,12 +153,12 @@ public class Boot : SingletonPersistent<Boot> {
             
             if (ForceTestOfflineData) {
                 // The last argument is true when the saved BUILD_NUMBER differs from this build.
-                yield return RemoteConfig.Instance.LoadOfflineConfig(OnGameConfigResponse, !OfflineData.GetString("BUILD_NUMBER", "").Equals(gameInfo.buildNumber));
+                yield return RemoteConfig.Instance.LoadOfflineConfig(OnGameConfigResponse, !OfflineData.GetString(SaveString.BUILD_NUMBER, "").Equals(gameInfo.buildNumber));
             } else {
                 yield return RemoteConfig.Instance.StartLoadingConfig(gameInfo, OnGameConfigResponse);
             }
         } else {
-            yield return RemoteConfig.Instance.LoadOfflineConfig(OnGameConfigResponse, !OfflineData.GetString("BUILD_NUMBER", "").Equals(gameInfo.buildNumber));
+            yield return RemoteConfig.Instance.LoadOfflineConfig(OnGameConfigResponse, !OfflineData.GetString(SaveString.BUILD_NUMBER, "").Equals(gameInfo.buildNumber));
         }
       
 
@@ -200,10 +200,10 @@ public class Boot : SingletonPersistent<Boot> {
         SceneManager.LoadScene("game", LoadSceneMode.Additive);
 
         // Show the intro on the first play
-        if (!OfflineData.ContainsKey("FIRST_PLAY")) {
+        if (!OfflineData.ContainsKey(SaveString.FIRST_PLAY)) {
             // Only the key's presence is checked, so the intro shows only while the key is absent,
             // whatever value is stored.
-            OfflineData.SetBool("FIRST_PLAY", false);
+            OfflineData.SetBool(SaveString.FIRST_PLAY, false);
 
             ShowIntroScreen();
 
@@ -218,13 +218,13 @@ public class Boot : SingletonPersistent<Boot> {
         isBootLoaded = true;
 
         // Saved last, so a boot that stops earlier still sees a build mismatch on the next launch.
-        OfflineData.SetString("BUILD_NUMBER", gameInfo.buildNumber);
+        OfflineData.SetString(SaveString.BUILD_NUMBER, gameInfo.buildNumber);
 
         
         var secondsTook = (DateTime.Now - startLoadingTime).TotalSeconds;
 
         Logger.Info("-------------- Loading time : " +secondsTook +" seconds", "[Boot]");
-        TrackingManager.Instance.SendEvent("loading_end", secondsTook.ToString());
+        TrackingManager.Instance.SendEvent(EventsDef.LOADING_END, secondsTook.ToString());
     }
 
     /// <summary>
@@ -263,7 +263,7 @@ public class Boot : SingletonPersistent<Boot> {
         Logger.Info("[GameConfig]: " + JsonUtility.ToJson(config));
 
         TrackingManager.Instance.SetCFGID(config.cfgId);
-        OfflineData.SetString("CFGID", config.cfgId);
+        OfflineData.SetString(SaveString.CFGID, config.cfgId);
         ISMediation.Instance.SetAdsFrequency(config.adsFrequency);
 
         roundInfo.SetupCatalogs(config.catalogs);

@@ -56,7 +56,7 @@ public class CinematicController : SingletonMonoBehavior<CinematicController>
 
     public void OnSkipButtonPressed()
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("press_skip_cinematic", triggerValue);
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.PRESS_SKIP_CINEMATIC, triggerValue);
 
         // Skipping only stops the animator; cameras switch back only on the SwitchCamera event.
         animator.enabled = false;

@@ -70,7 +70,7 @@ public class FBManager : SingletonPersistent<FBManager> {
             FB.LogInWithReadPermissions(permissions, delegate (ILoginResult result) {
                 if (FB.IsLoggedIn) {
                     //Sending event
-                    TrackingManager.Instance.SendEvent("fb_login");
+                    TrackingManager.Instance.SendEvent(EventsDef.FACEBOOK_LOGIN);
 
                     LoginSuccessEvent.Raise();
                     RequestCurrentUser(delegate (UserProfile user) {
@@ -96,7 +96,7 @@ public class FBManager : SingletonPersistent<FBManager> {
     public void onFacebookLogoutRequest() {
         if (FB.IsLoggedIn) {
             //Sending event
-            TrackingManager.Instance.SendEvent("fb_logout");
+            TrackingManager.Instance.SendEvent(EventsDef.FACEBOOK_LOGOUT);
 
             //sync data
             SyncDataManager.Instance.ForceSynchronizeData(true);
@@ -108,7 +108,7 @@ public class FBManager : SingletonPersistent<FBManager> {
             LogoutSuccessEvent.Raise();
 
             //delete FBUID
-            OfflineData.SetString("FBUID", "");
+            OfflineData.SetString(SaveString.FBUID, "");
         }
     }
 
@@ -268,7 +268,7 @@ public class FBManager : SingletonPersistent<FBManager> {
                                 }
 
                                 //Sending Event
-                                TrackingManager.Instance.SendEvent("invite_friends", to.Count.ToString());
+                                TrackingManager.Instance.SendEvent(EventsDef.FACEBOOK_INVITE_FRIENDS, to.Count.ToString());
                             }
                         }
                     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using CyreVex;
+using CyreVex.SDK;
 using CyreVex.Utilities;
 using System;
 
@@ -35,21 +36,21 @@ public class GiftingTab : MonoBehaviour
     {
         objWaiting.SetActive(false);
         poolItems = new List<GiftItem>();
-        SentIds = CyreVex.OfflineData.GetString("GIFT_SENT_IDS", string.Empty);
+        SentIds = CyreVex.OfflineData.GetString(SaveString.GIFT_SENT_IDS, string.Empty);
 
-        if (CyreVex.OfflineData.ContainsKey("GIFT_TODAY"))
+        if (CyreVex.OfflineData.ContainsKey(SaveString.GIFT_TODAY))
         {
             // GIFT_TODAY is saved with ToShortDateString and read back with DateTime.Parse, so
             // both use the local culture.
-            DateTime dt = DateTime.Parse(CyreVex.OfflineData.GetString("GIFT_TODAY", ""));
+            DateTime dt = DateTime.Parse(CyreVex.OfflineData.GetString(SaveString.GIFT_TODAY, ""));
             TimeSpan ts = DateTime.Now - dt;
             // Once a whole day has passed since that date, the sent list is cleared so every
             // friend can be gifted again.
             if (ts.Days > 0)
             {
                 SentIds = string.Empty;
-                OfflineData.SetString("GIFT_SENT_IDS", SentIds);
-                OfflineData.SetString("GIFT_TODAY", DateTime.Now.ToShortDateString());
+                OfflineData.SetString(SaveString.GIFT_SENT_IDS, SentIds);
+                OfflineData.SetString(SaveString.GIFT_TODAY, DateTime.Now.ToShortDateString());
                 objWaiting.SetActive(false);
                 isWait = false;
                 RefreshList();
@@ -57,7 +58,7 @@ public class GiftingTab : MonoBehaviour
         }
         else
         {
-            OfflineData.SetString("GIFT_TODAY", DateTime.Now.ToShortDateString());
+            OfflineData.SetString(SaveString.GIFT_TODAY, DateTime.Now.ToShortDateString());
         }
     }
 
@@ -91,15 +92,15 @@ public class GiftingTab : MonoBehaviour
         if (!isWait)
             return;
 
-        if (CyreVex.OfflineData.ContainsKey("GIFT_TODAY"))
+        if (CyreVex.OfflineData.ContainsKey(SaveString.GIFT_TODAY))
         {
-            DateTime dt = DateTime.Parse(CyreVex.OfflineData.GetString("GIFT_TODAY", ""));
+            DateTime dt = DateTime.Parse(CyreVex.OfflineData.GetString(SaveString.GIFT_TODAY, ""));
             TimeSpan ts = DateTime.Now - dt;
             if (ts.Days > 0)
             {
                 SentIds = string.Empty;
-                OfflineData.SetString("GIFT_SENT_IDS", SentIds);
-                OfflineData.SetString("GIFT_TODAY", DateTime.Now.ToShortDateString());
+                OfflineData.SetString(SaveString.GIFT_SENT_IDS, SentIds);
+                OfflineData.SetString(SaveString.GIFT_TODAY, DateTime.Now.ToShortDateString());
                 objWaiting.SetActive(false);
                 isWait = false;
                 RefreshList();
@@ -129,7 +130,7 @@ public class GiftingTab : MonoBehaviour
         }
         else
         {
-            OfflineData.SetString("GIFT_TODAY", DateTime.Now.ToShortDateString());
+            OfflineData.SetString(SaveString.GIFT_TODAY, DateTime.Now.ToShortDateString());
             objWaiting.SetActive(false);
             isWait = false;
         }
@@ -212,13 +213,13 @@ public class GiftingTab : MonoBehaviour
 
         // New IDs are appended with a comma, except for the first one of the day.
         SentIds += string.IsNullOrEmpty(SentIds) ? item.ItemID : string.Format(",{0}", item.ItemID);
-        CyreVex.OfflineData.SetString("GIFT_SENT_IDS", SentIds);
+        CyreVex.OfflineData.SetString(SaveString.GIFT_SENT_IDS, SentIds);
 
         // The Firebase init event is raised only on the first gift ever sent. The key then exists
         // and blocks later raises.
-        if (!OfflineData.ContainsKey("FIRST_INIT_FIREBASE"))
+        if (!OfflineData.ContainsKey(SaveString.FIRST_INIT_FIREBASE))
         {
-            OfflineData.SetBool("FIRST_INIT_FIREBASE", false);
+            OfflineData.SetBool(SaveString.FIRST_INIT_FIREBASE, false);
             InitFireBaseEvent.Raise();
         }
         totalAvailableGift--;
@@ -259,12 +260,12 @@ public class GiftingTab : MonoBehaviour
             SingletonPersistent<Messenger>.Instance.SendMessage(SingletonPersistent<FBManager>.Instance.GetUserID(), ids, string.Format(Localization.GetTextWithID("PN_SEND_GIFT"), SingletonPersistent<FBManager>.Instance.GetUserName()), "heart", "gift");
 
             SentIds += string.IsNullOrEmpty(SentIds) ? ids : string.Format(",{0}", ids);
-            CyreVex.OfflineData.SetString("GIFT_SENT_IDS", SentIds);
+            CyreVex.OfflineData.SetString(SaveString.GIFT_SENT_IDS, SentIds);
             gameData.AddGiftsSent(sentCount);
 
-            if (!OfflineData.ContainsKey("FIRST_INIT_FIREBASE"))
+            if (!OfflineData.ContainsKey(SaveString.FIRST_INIT_FIREBASE))
             {
-                OfflineData.SetBool("FIRST_INIT_FIREBASE", false);
+                OfflineData.SetBool(SaveString.FIRST_INIT_FIREBASE, false);
                 InitFireBaseEvent.Raise();
             }
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using CyreVex;
+using CyreVex.SDK;
 using CyreVex.Utilities;
 
 public class GiftsInboxTab : MonoBehaviour
@@ -102,9 +103,9 @@ public class GiftsInboxTab : MonoBehaviour
         // Each collected gift adds exactly one heart.
         gameData.AddHearts(1);
 
-        if (!OfflineData.ContainsKey("FIRST_INIT_FIREBASE"))
+        if (!OfflineData.ContainsKey(SaveString.FIRST_INIT_FIREBASE))
         {
-            OfflineData.SetBool("FIRST_INIT_FIREBASE", false);
+            OfflineData.SetBool(SaveString.FIRST_INIT_FIREBASE, false);
             InitFireBaseEvent.Raise();
         }
     }

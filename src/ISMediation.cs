@@ -103,7 +103,7 @@ public class ISMediation : SingletonPersistent<ISMediation>
         IronSourceEvents.onBannerAdClickedEvent += () =>
         {
             Logger.Important("Banner Clicked", "[IronSource Mediation]");
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("clicked_banner");
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.CLICKED_BANNER);
         };
         // When ads are off at setup, no banner is requested until TurnOnAds.
         if (!isAdsTurnedOff) LoadBanner();
@@ -126,7 +126,7 @@ public class ISMediation : SingletonPersistent<ISMediation>
     private void BannerLoadedCallback()
     {
         Logger.Important("Banner Load", "[IronSource Mediation]");
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("loaded_banner");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.LOADED_BANNER);
 
         // A banner that finishes loading is hidden unless ShowBanner was called while it loaded.
         // Clearing the flag stops later reloads from showing it on their own.
@@ -166,17 +166,17 @@ public class ISMediation : SingletonPersistent<ISMediation>
         IronSourceEvents.onInterstitialAdClickedEvent += () =>
         {
             Logger.Important("Interstitial Clicked", "[IronSource Mediation]");
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("clicked_interstitial");
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.CLICKED_INTERSTITAL);
         };
         IronSourceEvents.onInterstitialAdReadyEvent += () =>
         {
             Logger.Important("Interstitial Loaded and Ready", "[IronSource Mediation]");
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("loaded_interstitial");
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.LOADED_INTERSTITAL);
         };
         IronSourceEvents.onInterstitialAdOpenedEvent += () =>
         {
             Logger.Important("onInterstitialAdOpenedEvent", "[IronSource Mediation]");
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("impression_interstitial");
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.IMPRESSION_INTERSTITIAL);
         };
         // The gap starts at setup. With the default of 90, the first interstitial is requested 90
         // s after Initialize and cannot show before then.
@@ -204,7 +204,7 @@ public class ISMediation : SingletonPersistent<ISMediation>
     }
     void InterstitialAdClosed()
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("closed_interstitial");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.CLOSED_INTERSTITIAL);
 
         Debug.Log("[IronSource Mediation]InterstitialAdClosed");
         if (InterstitialClosedCallback != null)
@@ -285,21 +285,21 @@ public class ISMediation : SingletonPersistent<ISMediation>
         IronSourceEvents.onRewardedVideoAdClickedEvent += (IronSourcePlacement ads) =>
          {
              Logger.Important("Rewarded Video Clicked", "[IronSource Mediation]");
-             SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("clicked_rewarded_video");
+             SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.CLICKED_REWARDED_VIDEO);
          };
         IronSourceEvents.onRewardedVideoAdOpenedEvent += () =>
         {
             // This flag is cleared only by the next ShowInterstitial call.
             isShowVideoRewarded = true;
             Logger.Important("Rewarded Video Showed", "[IronSource Mediation]");
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("impression_rewarded_video");
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.IMPRESSION_REWARDED);
         };
     }
 
     void RewardedVideoAdClosed()
     {
         Logger.Important("RewardedVideoAdClosed", "[IronSource Mediation]");
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("closed_rewarded_video");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.CLOSED_REWARDED_VIDEO);
         if (rewardedVideoClosedCallback != null)
         {
             rewardedVideoClosedCallback();
@@ -309,7 +309,7 @@ public class ISMediation : SingletonPersistent<ISMediation>
 
     void RewardedVideoAdRewarded(IronSourcePlacement placement)
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("video_reward_received");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.REWARD_RECEIVED);
 
         // Without a stored callback the reward is only tracked and not forwarded.
         if (rewardedVideoCallback != null)
@@ -323,11 +323,11 @@ public class ISMediation : SingletonPersistent<ISMediation>
     void RewardedVideoAvailabilityChanged(bool available)
     {
         Logger.Important("RewardedVideoAvailabilityChanged : " + available, "[IronSource Mediation]");
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("video_reward_availability", $"{available}");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.REWARDED_AVAILABILITY, $"{available}");
 
         if (available)
         {
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("loaded_rewarded_video");
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.LOADED_REWARDED_VIDEO);
             TriggerRewardedLoadedCallback();
         }
     }

@@ -70,7 +70,7 @@ public class LifeInfo: MonoBehaviour
 
     private void OnRewardedCallback(int ammount, string itemName)
     {
-        TrackingManager.Instance.SendEvent("heart_rewarded");
+        TrackingManager.Instance.SendEvent(EventsDef.HEART_REWARDED);
         // Each rewarded video grants one heart, whatever amount the callback passes.
         gameData.AddHearts(1);
         Refresh();

@@ -1,5 +1,6 @@
 using System;
 using CyreVex;
+using CyreVex.SDK;
 using CyreVex.Utilities;
 
 /// <summary>
@@ -44,7 +45,7 @@ public class LocalPNMgr : SingletonMonoBehavior<LocalPNMgr>
 
     void ScheduleDaily()
     {
-        string nextDay = OfflineData.GetString("RETENTION_DAY", "");
+        string nextDay = OfflineData.GetString(SaveString.RETENTION_DAY, "");
 
         // Daily reminders stop once RetentionDay reaches 8. The stored date string must parse with
         // DateTime.Parse.

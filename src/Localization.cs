@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CyreVex;
+using CyreVex.SDK;
 using CyreVex.Utilities;
 using TMPro;
 using UnityEngine;
@@ -67,9 +68,9 @@ public class Localization : SingletonPersistent<Localization>
     /// </summary>
     public void Initialize()
     {
-        if (OfflineData.ContainsKey("LANGUAGE"))
+        if (OfflineData.ContainsKey(SaveString.LANGUAGE))
         {
-            curLanguage = OfflineData.GetString("LANGUAGE", "");
+            curLanguage = OfflineData.GetString(SaveString.LANGUAGE, "");
         }
         else
         {
@@ -145,7 +146,7 @@ public class Localization : SingletonPersistent<Localization>
             // A load still running is dropped, so it cannot fill in the new language's fonts.
             StopAllCoroutines();
             CleanCurrentLanguage();
-            OfflineData.SetString("LANGUAGE", language);
+            OfflineData.SetString(SaveString.LANGUAGE, language);
             curLanguageInfo = languageData.GetLanguageInfo(language);
             curLanguage = language;
             StartCoroutine(LoadingFontInfo(language, callbackDone));

@@ -43,7 +43,7 @@ public class MenuDraw : MenuItem
     
     public void OnHintButtonPressed()
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("press_hint_button", roundInfo.GetCurrentItemName());
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.PRESS_HINT_BUTTON, roundInfo.GetCurrentItemName());
     }
 
     public void UpdateContent()

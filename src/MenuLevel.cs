@@ -64,7 +64,7 @@ public class MenuLevel : MenuItem
     /// </summary>
     private void OnEnable()
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("reach_menu_select_screen");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.REACH_MENU_SELECT_SCREEN);
     }
 
     public override void OnStartPlayingAnimShow()

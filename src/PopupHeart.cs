@@ -1,4 +1,5 @@
 using CyreVex;
+using CyreVex.SDK;
 using UnityEngine;
 
 public class PopupHeart : PopupItem
@@ -17,9 +18,9 @@ public class PopupHeart : PopupItem
 
         // Firebase init is raised only the first time this pop-up finishes showing. The key's
         // presence marks that, and the stored false value is not read.
-        if (!OfflineData.ContainsKey("FIRST_INIT_FIREBASE"))
+        if (!OfflineData.ContainsKey(SaveString.FIRST_INIT_FIREBASE))
         {
-            OfflineData.SetBool("FIRST_INIT_FIREBASE", false);
+            OfflineData.SetBool(SaveString.FIRST_INIT_FIREBASE, false);
             InitFirebaseEvent.Raise();
         }
     }

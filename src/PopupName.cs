@@ -1,6 +1,7 @@
 using UnityEngine;
 using CyreVex.Utilities;
 using CyreVex;
+using CyreVex.SDK;
 
 public class PopupName : PopupItem
 {
@@ -21,7 +22,7 @@ public class PopupName : PopupItem
         }
 
         // The name is stored offline before the pop-up closes, with true passed to PopPopup.
-        OfflineData.SetString("PLAYER_NAME", playerName);
+        OfflineData.SetString(SaveString.PLAYER_NAME, playerName);
         SingletonPersistent<UIManager>.Instance.PopPopup(true);
     }
 

@@ -82,7 +82,7 @@ public class PopupReplay : PopupItem
     {
         base.OnEndPlayingAnimShow();
 
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("show_replay_popup", itemName);
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.SHOW_REPLAY_POPUP, itemName);
         // Auto-drawing replays only when a points file was loaded.
         if (pointsInfo != null)
         {
@@ -95,7 +95,7 @@ public class PopupReplay : PopupItem
     {
         if (gameData.Hearts > 0)
         {
-            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("press_redraw_button", itemName);
+            SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.PRESS_REDRAW_BUTTON, itemName);
 
             OnCloseButton();
             // Clearing the name forces the next open to reload the image and points.
@@ -127,7 +127,7 @@ public class PopupReplay : PopupItem
 
     public void OnShareButtonPressed()
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("press_share_button_at_replay", itemName);
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.PRESS_SHARE_BUTTON_AT_REPLAY, itemName);
 
         // The first press opens the share pop-up; once it has shown, later presses share directly.
         if (!isShowPopupShare)

@@ -27,7 +27,7 @@ public class PopupSettings : PopupItem
     // On Clicked Discord Button
     public void OnDiscordButtonPressed()
     {
-        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent("press_connect_discord");
+        SingletonPersistentAutoCreate<TrackingManager>.Instance.SendEvent(EventsDef.PRESS_CONNECT_DISCORD);
         Application.OpenURL("https://discord.gg/INVITE_CODE");
     }
 

@@ -10,7 +10,7 @@ public class PopupUpdate : PopupItem {
 
     public void OnClickUpdate()
     {
-        TrackingManager.Instance.SendEvent("press_update_button", null);
+        TrackingManager.Instance.SendEvent(EventsDef.PRESS_UPDATEGAME_BUTTON, null);
         Application.OpenURL("market://details?id=" + Application.identifier);
     }
 }

@@ -89,7 +89,7 @@ public class ResultMenu : MenuItem {
         // Rate
         if (roundInfo.CurrentLevel + 1 == RATE_LEVEL_SHOWING && !CyreVex.OfflineData.GetBool(SHOWING_RATE_ONE_TIME, false))
         {
-            TrackingManager.Instance.SendEvent("rate_showing", roundInfo.CurrentLevel.ToString());
+            TrackingManager.Instance.SendEvent(EventsDef.RATE_SHOWING, roundInfo.CurrentLevel.ToString());
             rateEvent.Raise();
             CyreVex.OfflineData.SetBool(SHOWING_RATE_ONE_TIME, true);
         }
@@ -103,7 +103,7 @@ public class ResultMenu : MenuItem {
     void OnEnable()
     {
         isShowPopupShare = false;
-        TrackingManager.Instance.SendEvent("reach_result_screen", null);
+        TrackingManager.Instance.SendEvent(EventsDef.REACH_RESULT_SCREEN, null);
         ResultDialog.gameObject.SetActive(true);
         picture.texture = roundInfo.ShareImage;
         isButtonPressed = false;
@@ -116,7 +116,7 @@ public class ResultMenu : MenuItem {
         {
             objSave.SetActive(true);
             objShare.SetActive(false);
-            TrackingManager.Instance.SendEvent("save_data_offer", null);
+            TrackingManager.Instance.SendEvent(EventsDef.SAVE_DATA_OFFER, null);
         }
 
         if (SubscriptionMgr.Instance.IsVipMember)
@@ -139,7 +139,7 @@ public class ResultMenu : MenuItem {
 
     public void OnSaveProcess()
     {
-        TrackingManager.Instance.SendEvent("save_data_click", null);
+        TrackingManager.Instance.SendEvent(EventsDef.SAVE_DATA_CLICK, null);
         fbLoginEvent.Raise();
     }
 
@@ -169,7 +169,7 @@ public class ResultMenu : MenuItem {
         var fbMgr = SingletonPersistent<FBManager>.Instance;
         if (fbMgr.HasAccessToken())
         {
-            TrackingManager.Instance.SendEvent("press_other_drawing", null);
+            TrackingManager.Instance.SendEvent(EventsDef.PRESS_OTHER_DRAWING, null);
             WatchOtherAnimator.SetTrigger("show");
         }
         else
@@ -182,7 +182,7 @@ public class ResultMenu : MenuItem {
     {
         bool nextLevelAvailable = roundInfo.CurrentLevel + 1 < GameSettings.Levels.Count;
 
-        TrackingManager.Instance.SendEvent("press_home_button", null);
+        TrackingManager.Instance.SendEvent(EventsDef.PRESS_HOME_BUTTON, null);
 
         if (nextLevelAvailable)
         {
@@ -218,7 +218,7 @@ public class ResultMenu : MenuItem {
 
         if (gameData.Hearts > 0)
         {
-            TrackingManager.Instance.SendEvent("press_next_button", null);
+            TrackingManager.Instance.SendEvent(EventsDef.PRESS_NEXT_BUTTON, null);
             if (gameData.LevelsUnlock > GameSettings.AdsLevel)
             {
                 ISMediation.Instance.ShowInterstitial(delegate
@@ -275,7 +275,7 @@ public class ResultMenu : MenuItem {
 
     public void OnShareButtonPressed()
     {
-        TrackingManager.Instance.SendEvent("press_share_button", roundInfo.ShareItemName);
+        TrackingManager.Instance.SendEvent(EventsDef.PRESS_SHARE_BUTTON, roundInfo.ShareItemName);
 
         if (!isShowPopupShare)
         {

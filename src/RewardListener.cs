@@ -1,4 +1,5 @@
 using CyreVex;
+using CyreVex.SDK;
 using UnityEngine;
 using Logger = CyreVex.Logger;
 
@@ -52,10 +53,10 @@ public class RewardListener : MonoBehaviour
     /// </summary>
     public void OnLoginSuccess()
     {
-        if (!OfflineData.ContainsKey("FIRST_LOGIN"))
+        if (!OfflineData.ContainsKey(SaveString.FIRST_LOGIN))
         {
             saveGameData.AddHearts(GameSettings.LoginReward);
-            OfflineData.SetBool("FIRST_LOGIN", false);
+            OfflineData.SetBool(SaveString.FIRST_LOGIN, false);
         }
     }
 

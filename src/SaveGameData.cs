@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using CyreVex;
+using CyreVex.SDK;
 using CyreVex.Utilities;
 using UnityEngine.Events;
 
@@ -91,14 +92,14 @@ public class SaveGameData : ScriptableObject
     #region Save/Load
     public void LoadLocal()
     {
-        if(!OfflineData.ContainsKey("SAVE_GAME_DATA"))
+        if(!OfflineData.ContainsKey(SaveString.SAVE_GAME_DATA))
         {
             gameData = new SyncGameData();
         }
         else
         {
             // Existing save data is replaced wholesale by the deserialized object.
-            gameData = JsonUtility.FromJson<SyncGameData>(OfflineData.GetString("SAVE_GAME_DATA", ""));
+            gameData = JsonUtility.FromJson<SyncGameData>(OfflineData.GetString(SaveString.SAVE_GAME_DATA, ""));
         }
         // Refilled hearts are applied before the shop data loads.
         RefreshHeart();
@@ -107,7 +108,7 @@ public class SaveGameData : ScriptableObject
 
     public void SaveLocal()
     {
-        OfflineData.SetString("SAVE_GAME_DATA", GetJSON());
+        OfflineData.SetString(SaveString.SAVE_GAME_DATA, GetJSON());
         shopData.SaveLocal();
     }
 

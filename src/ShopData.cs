@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CyreVex;
+using CyreVex.SDK;
 using CyreVex.Utilities;
 
 [CreateAssetMenu(fileName = "ShopData", menuName = "Cyrevex/ScriptableObject/ShopData", order = 0)]
@@ -77,7 +78,7 @@ public class ShopData : ScriptableObject
 
     public void LoadLocal()
     {
-        string localPicker = OfflineData.GetString("COLOR_PICKER", "");
+        string localPicker = OfflineData.GetString(SaveString.COLOR_PICKER, "");
         if (!string.IsNullOrWhiteSpace(localPicker))
         {
             // The saved string is comma-separated colour IDs, e.g. "0,3,5"; int.Parse throws on
@@ -109,7 +110,7 @@ public class ShopData : ScriptableObject
 
     public void SaveLocal()
     {
-        OfflineData.SetString("COLOR_PICKER", GetPickerItemString());
+        OfflineData.SetString(SaveString.COLOR_PICKER, GetPickerItemString());
     }
 
     private string GetPickerItemString()

@@ -30,9 +30,9 @@ public class SoundSystem : SingletonPersistent<SoundSystem>
 
     private void Start()
     {
-        if (OfflineData.ContainsKey("AUDIO_SETTING"))
+        if (OfflineData.ContainsKey(SaveString.AUDIO_SETTING))
         {
-            setting = JsonUtility.FromJson<AudioSetting>(OfflineData.GetString("AUDIO_SETTING"));
+            setting = JsonUtility.FromJson<AudioSetting>(OfflineData.GetString(SaveString.AUDIO_SETTING));
         }
         else
         {
@@ -77,7 +77,7 @@ public class SoundSystem : SingletonPersistent<SoundSystem>
     {
         if (pauseStatus)
         {
-            OfflineData.SetString("AUDIO_SETTING", JsonUtility.ToJson(setting));
+            OfflineData.SetString(SaveString.AUDIO_SETTING, JsonUtility.ToJson(setting));
         }
         else
         {

@@ -35,9 +35,9 @@ public class SyncDataManager : SingletonPersistent<SyncDataManager> {
     }
 
     public void OnFacebookLogin() {
-        if (string.IsNullOrWhiteSpace(OfflineData.GetString("FBUID", ""))) {
+        if (string.IsNullOrWhiteSpace(OfflineData.GetString(SaveString.FBUID, ""))) {
             //saved FB User Id
-            OfflineData.SetString("FBUID", FBManager.Instance.GetUserID());
+            OfflineData.SetString(SaveString.FBUID, FBManager.Instance.GetUserID());
             //Requesting
             StartCoroutine(DeviceInfo.Instance.RequestingGJUID(gameInfo, null));
         }

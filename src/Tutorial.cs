@@ -16,7 +16,7 @@ public class Tutorial : MonoBehaviour
     private readonly System.Action[] TutorialActions = new System.Action[2]
     {
         () => { },
-        () => { OfflineData.SetBool("BASIC_TUTORIAL", true); }
+        () => { OfflineData.SetBool(SaveString.BASIC_TUTORIAL, true); }
     };
 
     public const int BASIC_STEP = -1;
@@ -29,7 +29,7 @@ public class Tutorial : MonoBehaviour
     {
         Instance = this;
         // The tutorial is disabled once the key exists at all, whatever its value.
-        disableTutorial = OfflineData.ContainsKey("BASIC_TUTORIAL");
+        disableTutorial = OfflineData.ContainsKey(SaveString.BASIC_TUTORIAL);
     }
 
     public void StartAt(int step)

@@ -111,7 +111,7 @@ namespace CyreVex.SDK
             Logger.Important("Getting Country: " + country, TAG);
             // Restores the player id saved by an earlier successful authentication; empty on first
             // run.
-            gjUID = OfflineData.GetString("GJUID", "");
+            gjUID = OfflineData.GetString(SaveString.GJUID, "");
 
             //Getting advertisingId
             var isRequestAdvertisingWork = Application.RequestAdvertisingIdentifierAsync(
@@ -187,7 +187,7 @@ namespace CyreVex.SDK
                     if (responseGJUID[0].ToLower().Equals("gjuid"))
                     {
                         gjUID = responseGJUID[1];
-                        OfflineData.SetString("GJUID", gjUID);
+                        OfflineData.SetString(SaveString.GJUID, gjUID);
                     }
                     else
                     {

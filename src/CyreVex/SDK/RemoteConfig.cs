@@ -34,7 +34,7 @@ namespace CyreVex.SDK
             isRequestingConfig = true;
             // A changed build number forces the bundled default so a stale cached config from an
             // older build is not used.
-            var forceLoadDefault = !OfflineData.GetString("BUILD_NUMBER", "").Equals(gameInfo.buildNumber);
+            var forceLoadDefault = !OfflineData.GetString(SaveString.BUILD_NUMBER, "").Equals(gameInfo.buildNumber);
             var url = Utils.DecodeBase64(gameInfo.apiURL) + gameInfo.remoteConfigAPI;
             var rawData = Utils.GetBodyRawFromSerializeClass(new RemoteConfigRequestInfo(
                 bundleId: Application.identifier,
@@ -62,7 +62,7 @@ namespace CyreVex.SDK
                     Logger.Error(e.Message, "[RemoteConfig]");
                     data = null;
                 }
-                var offlineConfigUrl = OfflineData.GetString("ConfigURL", "");
+                var offlineConfigUrl = OfflineData.GetString(SaveString.CONFIG_URL, "");
                 // Downloads only when the server returns a URL different from the one already
                 // cached; the same URL reuses the saved file.
                 if (data != null && data.message.Contains("http") && !data.message.Equals(offlineConfigUrl))
@@ -111,7 +111,7 @@ namespace CyreVex.SDK
                     GameConfig result = JsonUtility.FromJson<GameConfig>(req.downloadHandler.text);
                     // The URL is remembered only after the parse succeeds, so a bad download is
                     // retried next time.
-                    OfflineData.SetString("ConfigURL", url);
+                    OfflineData.SetString(SaveString.CONFIG_URL, url);
                     Utils.SaveFile(result, CONFIG_FILE);
                     callbackRes.Invoke(result);
                     isOnlineConfigLoaded = true;
@@ -144,7 +144,7 @@ namespace CyreVex.SDK
                     Utils.SaveFile(result, CONFIG_FILE);
                     // Clearing the URL makes the next server URL look new, so it will be
                     // downloaded.
-                    OfflineData.SetString("ConfigURL", string.Empty);
+                    OfflineData.SetString(SaveString.CONFIG_URL, string.Empty);
                 });
             }
             else

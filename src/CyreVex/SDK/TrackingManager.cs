@@ -59,7 +59,7 @@ namespace CyreVex.SDK
             base.Awake();
             if (string.IsNullOrEmpty(cfgId))
             {
-                cfgId = OfflineData.GetString("CFGID", "localConfig");
+                cfgId = OfflineData.GetString(SaveString.CFGID, "localConfig");
             }
             
             GenerateUID();
