@@ -227,7 +227,7 @@ public class AssetBundleMgr : SingletonPersistent<AssetBundleMgr>
         yield return req.SendWebRequest();
         if (req.isNetworkError || req.isHttpError)
         {
-            Logger.Error(req.error, string.Format("[{0}]", "FakeDrawing"));
+            Logger.Error(req.error, "[FakeDrawing]");
             if (callbackDone != null) callbackDone(string.Empty);
             yield break;
         }
@@ -238,7 +238,7 @@ public class AssetBundleMgr : SingletonPersistent<AssetBundleMgr>
             if (bundle != null)
             {
                 var crData = bundle.LoadAsset<TextAsset>(itemName);
-                Logger.Info("Done loading", string.Format("[{0}]", "FakeDrawing"));
+                Logger.Info("Done loading", "[FakeDrawing]");
                 // A missing asset answers empty, as the other failures do.
                 if (callbackDone != null)
                     callbackDone(crData != null ? crData.text : string.Empty);

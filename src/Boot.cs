@@ -196,7 +196,7 @@ public class Boot : SingletonPersistent<Boot> {
         roundInfo.SetLevel(levelIndex);
         // LoadLevel takes a 1-based number while SetLevel takes the 0-based index, so index 0
         // loads level 1.
-        LevelSpawner.Instance.LoadLevel(+1 + levelIndex);
+        LevelSpawner.Instance.LoadLevel(levelIndex + 1);
         SceneManager.LoadScene("game", LoadSceneMode.Additive);
 
         // Show the intro on the first play

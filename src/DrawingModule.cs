@@ -145,7 +145,7 @@ public class DrawingModule : MonoBehaviour {
             }
         }
         catch (Exception e) {
-            Logger.Error(e.Message, string.Format("[ResetDrawing]"));
+            Logger.Error(e.Message, "[ResetDrawing]");
         }
     }
 

@@ -63,8 +63,7 @@ public class EpisodesScroller : MonoBehaviour
     public void UpdatePosition(bool force = false)
     {
         // Picks the page that holds the current level.
-        int idx = roundInfo.CurrentLevel / maxLevelsPerEpisode;
-        itemIndex = idx;
+        itemIndex = roundInfo.CurrentLevel / maxLevelsPerEpisode;
         nextIndex = itemIndex;
         ActiveDot(itemIndex);
 
@@ -139,15 +138,13 @@ public class EpisodesScroller : MonoBehaviour
     private IEnumerator FixedPosition(float dest)
     {
         var startValue = scrollRect.horizontalNormalizedPosition;
-
-        var endValue = dest;
         var ticker = 0f;
 
         // Eases from the current position to dest over speed seconds.
         while(ticker < speed)
         {
             ticker += Time.deltaTime;
-            scrollRect.horizontalNormalizedPosition = EasingFunction.EaseOutCubic(startValue, endValue, ticker / speed);
+            scrollRect.horizontalNormalizedPosition = EasingFunction.EaseOutCubic(startValue, dest, ticker / speed);
             yield return new WaitForEndOfFrame();
         }
 

@@ -16,9 +16,7 @@ public static class NewVersionCheckerMgr
     public static IEnumerator GetLatestBuildVersion(Action<string> callBack = null)
     {
         yield return new WaitForSeconds(0.2f);
-        string platform = "ios";
-        // The platform is always sent as "android".
-        platform = "android";
+        string platform = "android";
         byte[] data = CyreVex.Utils.GetBodyRawFromSerializeClass<VersionData>(new VersionData(Application.identifier, platform));
 
         yield return SendRequestToServer("rc/build", "POST", data, callBack);

@@ -220,7 +220,7 @@ public class SaveGameData : ScriptableObject
                 seconds *= -1;
                 // One heart for the elapsed deadline plus one per full interval after it; e.g. 650
                 // s overdue with 300 s intervals gives 1 + 2 = 3.
-                int bonusHealth = (1 + Mathf.Max((int)Mathf.FloorToInt((float)((int)seconds / GameSettings.BonusHeartTime)), 0));
+                int bonusHealth = 1 + Mathf.Max(Mathf.FloorToInt((int)seconds / GameSettings.BonusHeartTime), 0);
                 gameData.Hearts = Mathf.Min(gameData.Hearts + bonusHealth, GameSettings.MaxHearts + (SingletonMonoBehavior<SubscriptionMgr>.Instance.IsVipMember ? GameSettings.MaxVIPHearts : 0));
                 if (gameData.Hearts < GameSettings.MaxHearts + (SingletonMonoBehavior<SubscriptionMgr>.Instance.IsVipMember ? GameSettings.MaxVIPHearts : 0))
                 {

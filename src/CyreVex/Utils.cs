@@ -75,7 +75,7 @@ namespace CyreVex
         {
             if (File.Exists(dataPath))
             {
-                return (File.ReadAllText(dataPath));
+                return File.ReadAllText(dataPath);
             }
             else
                 return string.Empty;
@@ -261,7 +261,7 @@ namespace CyreVex
             int hours = (int)totalSeconds / 3600;
             if (hours > 0)
             {
-                totalSeconds = totalSeconds % (3600); //remain Minus's seconds
+                totalSeconds = totalSeconds % 3600;
             }
 
             int minutes = (int)totalSeconds / 60;
