@@ -122,12 +122,12 @@ public class ColorItemsGroup : MonoBehaviour
         gameData.SetColor(shopData.GetColorIndexFromPicker(0));
     }
 
-    void SetLockedInfo(int id)
+    void SetLockedInfo(int index)
     {
         objInvite.SetActive(false);
         objSend.SetActive(false);
         objVip.SetActive(false);
-        ColorItem colorItem = colorItems[id];
+        ColorItem colorItem = colorItems[index];
         rectTransform.gameObject.SetActive(true);
 
         if (colorItem.targetGroup == TargetGroup.INVITE_FRIEND || colorItem.targetGroup == TargetGroup.SEND_GIFT || colorItem.targetGroup == TargetGroup.VIP_MEMBER)
@@ -154,11 +154,11 @@ public class ColorItemsGroup : MonoBehaviour
             progressBar.MaxWidth = 715;
         }
 
-        int percentage = gameData.GetTargetProgress(colorItem.targetGroup);
+        int progress = gameData.GetTargetProgress(colorItem.targetGroup);
 
         progressDescription.text = string.Format(Localization.GetTextWithID("TARGET_" + colorItem.targetGroup.ToString()), colorItem.targetAmount);
-        progressBar.SetProgress(percentage * 1f / colorItem.targetAmount);
-        progressText.text = string.Format("{0}/{1}", percentage, colorItem.targetAmount);
+        progressBar.SetProgress(progress * 1f / colorItem.targetAmount);
+        progressText.text = string.Format("{0}/{1}", progress, colorItem.targetAmount);
     }
 
     void OnEnable()

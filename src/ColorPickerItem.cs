@@ -32,9 +32,9 @@ public class ColorPickerItem : MonoBehaviour
     {
         ColorItem.color = color;
     }
-    public void SetTexture(Texture2D color)
+    public void SetTexture(Texture2D texture)
     {
-        ColorItem.texture = color;
+        ColorItem.texture = texture;
     }
     public void SetSelected(bool selected)
     {

@@ -82,19 +82,19 @@ public class Dialog : SingletonMonoBehavior<Dialog>
         int idx = 0;
         while (idx < contents.Length)
         {
-            string _s = string.Empty;
+            string typedText = string.Empty;
             string currentContent = contents[idx++];
-            int curosr = 0;
+            int cursor = 0;
             // Each step appends one visible character. A rich-text tag is copied whole in a single
             // step, so markup is never shown half-typed.
-            while (_s.Length < currentContent.Length)
+            while (typedText.Length < currentContent.Length)
             {
-                char c = currentContent[curosr++];
+                char c = currentContent[cursor++];
                 if (c.Equals('<'))
                 {
                     int open = 0;
                     int close = 0;
-                    int characterNum = 0;
+                    int openTagDepth = 0;
 
                     while (true)
                     {
@@ -102,25 +102,25 @@ public class Dialog : SingletonMonoBehavior<Dialog>
                         {
                             // Reads up to 5 characters after '<' to classify the tag; fewer when
                             // the tag ends the string.
-                            string tagContent = currentContent.Substring(curosr, Mathf.Min(5, currentContent.Length - curosr));
+                            string tagContent = currentContent.Substring(cursor, Mathf.Min(5, currentContent.Length - cursor));
 
                             // Opening color or size tags raise the nesting depth and closing tags
                             // lower it. The tag run continues until the brackets balance and no
                             // color or size tag remains open.
-                            characterNum += tagContent.Contains("/") ? -1 : (tagContent.Contains("color") || tagContent.Contains("size") ? 1 : 0);
+                            openTagDepth += tagContent.Contains("/") ? -1 : (tagContent.Contains("color") || tagContent.Contains("size") ? 1 : 0);
 
                             open++;
                         }
 
-                        _s += c;
-                        c = currentContent[curosr++];
+                        typedText += c;
+                        c = currentContent[cursor++];
 
                         if (c.Equals('>'))
                         {
                             close++;
                         }
 
-                        if (open == close && characterNum <= 0)
+                        if (open == close && openTagDepth <= 0)
                         {
                             break;
                         }
@@ -129,11 +129,11 @@ public class Dialog : SingletonMonoBehavior<Dialog>
                 // A backslash and the character after it are appended together as one step.
                 if (c.Equals('\\'))
                 {
-                    _s += c;
-                    c = currentContent[curosr++];
+                    typedText += c;
+                    c = currentContent[cursor++];
                 }
-                _s += c;
-                Content.text = _s;
+                typedText += c;
+                Content.text = typedText;
                 yield return new WaitForSeconds(timeSpeed);
             }
 

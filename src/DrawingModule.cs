@@ -468,8 +468,8 @@ public class DrawingModule : MonoBehaviour {
 
         // World units become pixels at 100 per unit; e.g. a width of 0.1 gives 10 px, and the
         // padding is 20 px.
-        var scaledLindWidth = lineWidth * PIXELS_PER_UNIT;
-        var offset = scaledLindWidth * 2;
+        var scaledLineWidth = lineWidth * PIXELS_PER_UNIT;
+        var offset = scaledLineWidth * 2;
 
         var minVector = minVectors[minVectorsIndex];
         var maxVector = maxVectors[minVectorsIndex];
@@ -481,25 +481,25 @@ public class DrawingModule : MonoBehaviour {
         Vector2 maxCameraPoint = Camera.main.WorldToScreenPoint(maxVector);
         maxCameraPoint = new Vector2(Mathf.Max(maxCameraPoint.x, 0), Mathf.Max(maxCameraPoint.y, 0));
 
-        float rectSize = maxCameraPoint.x - minCameraPoint.x + offset;
+        float width = maxCameraPoint.x - minCameraPoint.x + offset;
         float height = maxCameraPoint.y - minCameraPoint.y + offset;
 
-        //Magic happened here
-        if (rectSize > height)
+        // The shorter side grows to the longer one, keeping the rect centred on the drawing.
+        if (width > height)
         {
-            height = rectSize;
+            height = width;
             minCameraPoint.y = minCameraPoint.y + (maxCameraPoint.y - maxCameraPoint.x + minCameraPoint.x - minCameraPoint.y) / 2;
         }
-        else if(height > rectSize)
+        else if(height > width)
         {
-            rectSize = height;
+            width = height;
             minCameraPoint.x = minCameraPoint.x + (maxCameraPoint.x - maxCameraPoint.y + minCameraPoint.y - minCameraPoint.x) / 2;
         }
 
         // The size is clipped so the rect stays on screen.
-        if(minCameraPoint.x + rectSize > Screen.width)
+        if(minCameraPoint.x + width > Screen.width)
         {
-            rectSize = Mathf.Floor(Screen.width - minCameraPoint.x);
+            width = Mathf.Floor(Screen.width - minCameraPoint.x);
         }
 
         if(minCameraPoint.y + height > Screen.height)
@@ -507,31 +507,31 @@ public class DrawingModule : MonoBehaviour {
             height = Mathf.Floor(Screen.height - minCameraPoint.y);
         }
 
-        return new Rect( Mathf.Max(minCameraPoint.x - scaledLindWidth, 0), Mathf.Max( minCameraPoint.y - scaledLindWidth, 0),  //Round to int prevent blur
-                Mathf.Min ( Mathf.Ceil(rectSize), Screen.width), Mathf.Min(Mathf.Ceil(height), Screen.height)); 
+        return new Rect( Mathf.Max(minCameraPoint.x - scaledLineWidth, 0), Mathf.Max( minCameraPoint.y - scaledLineWidth, 0),  //Round to int prevent blur
+                Mathf.Min ( Mathf.Ceil(width), Screen.width), Mathf.Min(Mathf.Ceil(height), Screen.height)); 
     }
 
     LineRenderer GetNewLineRenderer( int colorID)
     {
-        LineRenderer gameObj = LineRenderersPool.Instance.GetActice();
+        LineRenderer newLineRenderer = LineRenderersPool.Instance.GetActive();
 
-        gameObj.positionCount = 0;
+        newLineRenderer.positionCount = 0;
 
-        gameObj.textureMode = LineTextureMode.Tile;
+        newLineRenderer.textureMode = LineTextureMode.Tile;
 
-        var material = shopData.GetColorItemFromColorID(colorID);
-        gameObj.material = material.material;
+        var colorItem = shopData.GetColorItemFromColorID(colorID);
+        newLineRenderer.material = colorItem.material;
 
-        gameObj.startWidth = lineWidth;
-        gameObj.endWidth = lineWidth;
-        gameObj.startColor = material.color;
-        gameObj.endColor = material.color;
+        newLineRenderer.startWidth = lineWidth;
+        newLineRenderer.endWidth = lineWidth;
+        newLineRenderer.startColor = colorItem.color;
+        newLineRenderer.endColor = colorItem.color;
 
         // The large number of corner vertices gives rounded joins between segments.
-        gameObj.numCornerVertices = 90;
-        gameObj.widthCurve = AnimationCurve.Linear(0, lineWidth, 1, lineWidth);
+        newLineRenderer.numCornerVertices = 90;
+        newLineRenderer.widthCurve = AnimationCurve.Linear(0, lineWidth, 1, lineWidth);
 
-        return gameObj;
+        return newLineRenderer;
     }
 
     private CurveAnimationData curve;
@@ -542,7 +542,7 @@ public class DrawingModule : MonoBehaviour {
 
         List<CurveAnimationPointData> listCurvePoint = new List<CurveAnimationPointData>();
 
-        public float totalWidth;
+        public float totalLength;
 
         public AnimationCurve Curve { get { return _curve; } }
 
@@ -558,7 +558,7 @@ public class DrawingModule : MonoBehaviour {
 
             if (listCurvePoint.Count > 0)
             {
-                totalWidth += Vector3.Distance(listCurvePoint[listCurvePoint.Count - 1].pos, pos);
+                totalLength += Vector3.Distance(listCurvePoint[listCurvePoint.Count - 1].pos, pos);
 
                 if(_curve.length > 1)
                 {
@@ -568,7 +568,7 @@ public class DrawingModule : MonoBehaviour {
                         pathTotal += Vector3.Distance(listCurvePoint[i - 1].pos, listCurvePoint[i].pos);
 
                         Keyframe key = _curve.keys[i];
-                        key.time = pathTotal / totalWidth;
+                        key.time = pathTotal / totalLength;
                         _curve.MoveKey(i, key);
                     }
                 }

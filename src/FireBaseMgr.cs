@@ -72,7 +72,7 @@ public class FireBaseMgr : SingletonPersistent<FireBaseMgr> {
 
     IEnumerator StartRegisterPN() {
         Logger.Info("StartRegisterPN", TAG);
-        //Wait for top ececutation
+        // Waits until SetupInfo has run and a token has arrived
         while (isSetUp == false || string.IsNullOrEmpty(token)) {
             yield return null;
         }
@@ -104,9 +104,9 @@ public class FireBaseMgr : SingletonPersistent<FireBaseMgr> {
         }
     }
 
-    public void OnTokenReceived(object sender, TokenReceivedEventArgs token) {
-        Logger.Info("Received Registration Token: " + token.Token, TAG);
-        this.token = token.Token;
+    public void OnTokenReceived(object sender, TokenReceivedEventArgs e) {
+        Logger.Info("Received Registration Token: " + e.Token, TAG);
+        token = e.Token;
     }
 
     public void OnMessageReceived(object sender, MessageReceivedEventArgs e) {

@@ -149,16 +149,16 @@ public class GiftingTab : MonoBehaviour
             int index = 0;
             foreach (var key in friendsList.Keys)
             {
-                var frind = friendsList[key];
+                var friend = friendsList[key];
                 var item = GetItem();
-                item.MainText.text = frind.Name;
-                item.ItemID = frind.Id;
+                item.MainText.text = friend.Name;
+                item.ItemID = friend.Id;
                 item.ButtonCallback = OnSendGiftPressed;
                 item.ButtonText.text = Localization.GetTextWithID("UI_SEND");
-                bool isSent = IsSentToday(frind.Id);
+                bool isSent = IsSentToday(friend.Id);
                 item.button.gameObject.SetActive(!isSent);
                 item.SetEven(index++ % 2 == 0);
-                frind.RequestAvatar((Texture2D tex) =>
+                friend.RequestAvatar((Texture2D tex) =>
                 {
                     item.Avatar.texture = tex;
                 });

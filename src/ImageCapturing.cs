@@ -22,13 +22,13 @@ public class ImageCapturing : MonoBehaviour {
     {
         // The height is capped at 1024 with the aspect kept, e.g. 1080x1920 gives a 576x1024
         // target and a ratio of about 0.533.
-        float min = 1024;
-        float screenWidthRatio = (min * Screen.width) / Screen.height;
+        float maxHeight = 1024;
+        float screenWidthRatio = (maxHeight * Screen.width) / Screen.height;
 
-        if (min < Screen.height)
+        if (maxHeight < Screen.height)
         {
             screenRatio.x = screenWidthRatio / Screen.width;
-            screenRatio.y = min / Screen.height;
+            screenRatio.y = maxHeight / Screen.height;
 
             Logger.Warning(screenRatio, "[RenderTextureRatio]");
         }
@@ -36,7 +36,7 @@ public class ImageCapturing : MonoBehaviour {
         // Taking the minimum with the screen size means screens below 1024 high render at full
         // size.
         renderTexture = new RenderTexture(Mathf.Min(Screen.width, Mathf.CeilToInt(screenWidthRatio)),
-            Mathf.Min(Screen.height, Mathf.CeilToInt(min)), 24);
+            Mathf.Min(Screen.height, Mathf.CeilToInt(maxHeight)), 24);
 
         InitDefaultTexture(); 
     }

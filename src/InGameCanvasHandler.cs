@@ -35,7 +35,7 @@ public class InGameCanvasHandler : MonoBehaviour
         if (string.IsNullOrWhiteSpace(roundInfo.GetCurrentCinematicValue()))
         {
             ShowAnimation("Correct");
-            //Add hepatic feedback
+            //Add haptic feedback
             HapticFeedback.Generate(UIFeedbackType.Success);
         }
         else
@@ -43,7 +43,7 @@ public class InGameCanvasHandler : MonoBehaviour
             finalItem.sprite = roundInfo.GetCurrentItemSprite();
             finalItem.SetNativeSize();
             ShowAnimation("Show");
-            //Add hepatic feedback
+            //Add haptic feedback
             HapticFeedback.Generate(UIFeedbackType.Success);
         }
     }

@@ -96,9 +96,9 @@ public static class LeaderboardHelper
 
         // The stored base URL is Base64 encoded and has the relative path appended as is, so
         // apiUrl must not start with a separator the base already ends with.
-        string apiURl = CyreVex.Utils.DecodeBase64(gameInfo.apiURL) + apiUrl;
+        string url = CyreVex.Utils.DecodeBase64(gameInfo.apiURL) + apiUrl;
 
-        var req = CyreVex.Utils.GetRequest(apiURl, method, gameInfo.cyrevexToken, data);
+        var req = CyreVex.Utils.GetRequest(url, method, gameInfo.cyrevexToken, data);
         yield return req.SendWebRequest();
         if (req.isNetworkError || req.isHttpError)
         {

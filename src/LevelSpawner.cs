@@ -147,20 +147,20 @@ public class LevelSpawner : SingletonMonoBehavior<LevelSpawner>
 		}
 	}
 
-	private GameObject GetLevelPrefab(string level)
+	private GameObject GetLevelPrefab(string prefabName)
 	{
-        if (savePrefab.ContainsKey(level))
+        if (savePrefab.ContainsKey(prefabName))
         {
-            return savePrefab[level];
+            return savePrefab[prefabName];
         }
-        GameObject prefab = AssetBundleMgr.Instance.GetBundleLevel(level);
+        GameObject prefab = AssetBundleMgr.Instance.GetBundleLevel(prefabName);
         if (prefab == null)
         {
             // A missing prefab throws instead of returning null, so LoadLevelContent never
             // instantiates null.
-            throw new Exception(string.Format("Level {0} doesn't exist. Please check again", level));
+            throw new Exception(string.Format("Level {0} doesn't exist. Please check again", prefabName));
         }
-        savePrefab.Add(level, prefab);
+        savePrefab.Add(prefabName, prefab);
 		return prefab;
 	}
 }

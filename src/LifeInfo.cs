@@ -68,7 +68,7 @@ public class LifeInfo: MonoBehaviour
         }
     }
 
-    private void OnRewardedCallback(int ammount, string itemName)
+    private void OnRewardedCallback(int amount, string itemName)
     {
         TrackingManager.Instance.SendEvent(EventsDef.HEART_REWARDED);
         // Each rewarded video grants one heart, whatever amount the callback passes.

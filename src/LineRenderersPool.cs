@@ -35,7 +35,7 @@ public class LineRenderersPool : SingletonPersistent<LineRenderersPool>
     /// Reuses the first inactive renderer, or grows the pool. A handed-out renderer is active and
     /// has 0 positions.
     /// </summary>
-    public LineRenderer GetActice()
+    public LineRenderer GetActive()
     {
         for (int i = 0, count = pools.Count; i < count; i++)
         {

@@ -38,9 +38,9 @@ public static class NewVersionCheckerMgr
         }
 
 
-        string apiURl = CyreVex.Utils.DecodeBase64(gameInfo.apiURL) + apiUrl;
+        string url = CyreVex.Utils.DecodeBase64(gameInfo.apiURL) + apiUrl;
 
-        var req = CyreVex.Utils.GetRequest(apiURl, method, gameInfo.cyrevexToken, data);
+        var req = CyreVex.Utils.GetRequest(url, method, gameInfo.cyrevexToken, data);
         yield return req.SendWebRequest();
         if (req.isNetworkError || req.isHttpError)
         {

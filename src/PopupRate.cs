@@ -10,7 +10,7 @@ public class PopupRate : PopupItem
     public GameObject objRate;
     public GameObject objThankyou;
 
-    private int totalTime = 0;
+    private int tapCount = 0;
 
     public override MenuType GetMenuType()
     {
@@ -24,7 +24,7 @@ public class PopupRate : PopupItem
     {
         objRate.SetActive(true);
         objThankyou.SetActive(false);
-        totalTime = 0;
+        tapCount = 0;
     }
 
     /// <summary>
@@ -44,8 +44,8 @@ public class PopupRate : PopupItem
                 objThankyou.SetActive(true);
             else
             {
-                totalTime++;
-                if (totalTime > 1)
+                tapCount++;
+                if (tapCount > 1)
                     objThankyou.SetActive(true);
             }
         }

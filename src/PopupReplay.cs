@@ -90,7 +90,7 @@ public class PopupReplay : PopupItem
         }
     }
 
-    // On Clicked Resplay Button
+    // On Clicked Replay Button
     public void OnReplay()
     {
         if (gameData.Hearts > 0)

@@ -66,10 +66,10 @@ public class PopupShare : PopupItem
     public override void OnEndPlayingAnimShow()
     {
         base.OnEndPlayingAnimShow();
-        StartCoroutine(TakeScreenShoot());
+        StartCoroutine(TakeScreenshot());
     }
 
-    IEnumerator TakeScreenShoot()
+    IEnumerator TakeScreenshot()
     {
         yield return new WaitForEndOfFrame();
         Texture2D screenShot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);

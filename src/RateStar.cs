@@ -25,11 +25,11 @@ public class RateStar : MonoBehaviour {
         }
     }
 
-    public void OnAnotherRate(int _p) {
+    public void OnAnotherRate(int ratedPos) {
         if (isActiveAndEnabled) {
             // Stars at or below the chosen position light up, so picking 3 lights stars 1 to 3 if
             // pos starts at 1.
-            if (pos <= _p) {
+            if (pos <= ratedPos) {
                 img.color = activeColor;
             } else {
                 img.color = inActiveColor;

@@ -41,7 +41,7 @@ public class ResultMenu : MenuItem {
     private bool canMoveNext = true;
     private bool isShowPopupShare = false;
 
-    // Limite the number of rate popups to users
+    // Limit the number of rate popups to users
     private int RATE_LEVEL_SHOWING = 9;
     private string SHOWING_RATE_ONE_TIME = "SHOWING_RATE_ONE_TIME";
 

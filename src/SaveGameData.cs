@@ -220,13 +220,13 @@ public class SaveGameData : ScriptableObject
                 seconds *= -1;
                 // One heart for the elapsed deadline plus one per full interval after it; e.g. 650
                 // s overdue with 300 s intervals gives 1 + 2 = 3.
-                int bonusHealth = 1 + Mathf.Max(Mathf.FloorToInt((int)seconds / GameSettings.BonusHeartTime), 0);
-                gameData.Hearts = Mathf.Min(gameData.Hearts + bonusHealth, GameSettings.MaxHearts + (SingletonMonoBehavior<SubscriptionMgr>.Instance.IsVipMember ? GameSettings.MaxVIPHearts : 0));
+                int bonusHearts = 1 + Mathf.Max(Mathf.FloorToInt((int)seconds / GameSettings.BonusHeartTime), 0);
+                gameData.Hearts = Mathf.Min(gameData.Hearts + bonusHearts, GameSettings.MaxHearts + (SingletonMonoBehavior<SubscriptionMgr>.Instance.IsVipMember ? GameSettings.MaxVIPHearts : 0));
                 if (gameData.Hearts < GameSettings.MaxHearts + (SingletonMonoBehavior<SubscriptionMgr>.Instance.IsVipMember ? GameSettings.MaxVIPHearts : 0))
                 {
                     // The next deadline advances by the hearts granted, keeping the leftover
                     // overdue time.
-                    gameData.CountDownTime = deadline.AddSeconds(bonusHealth * GameSettings.BonusHeartTime).ToString();
+                    gameData.CountDownTime = deadline.AddSeconds(bonusHearts * GameSettings.BonusHeartTime).ToString();
                 }
                 else
                 {

@@ -83,8 +83,8 @@ public class ShopData : ScriptableObject
         {
             // The saved string is comma-separated colour IDs, e.g. "0,3,5"; int.Parse throws on
             // any non-numeric entry.
-            string[] luckyClovers = localPicker.Split(new char[] { ',' });
-            int count = luckyClovers.Length;
+            string[] colorIds = localPicker.Split(new char[] { ',' });
+            int count = colorIds.Length;
             pickerItems.Clear();
             // Split always returns at least one element, so this else branch is not reached from a
             // non-blank string.
@@ -92,7 +92,7 @@ public class ShopData : ScriptableObject
             {
                 for (int j = 0; j < count; j++)
                 {
-                    this.AddColorIndexToPicker(int.Parse(luckyClovers[j]));
+                    this.AddColorIndexToPicker(int.Parse(colorIds[j]));
                 }
             }
             else

@@ -89,13 +89,13 @@ public class TensorModel : MonoBehaviour
 
         runner.AddInput(graph["input_1"][0], inputTensor);
         runner.Fetch(graph["output_node0"][0]);
-        float[,] recurrent_tensor = runner.Run()[0].GetValue() as float[,];
+        float[,] scores = runner.Run()[0].GetValue() as float[,];
 
         List<KeyValuePair<float, int>> result = new List<KeyValuePair<float, int>>();
         // GetUpperBound returns the last index, so <= takes every class, the final one included.
-        for (int i = 0; i <= recurrent_tensor.GetUpperBound(1); i++)
+        for (int i = 0; i <= scores.GetUpperBound(1); i++)
         {
-            result.Add(new KeyValuePair<float, int>(recurrent_tensor[0, i], i));
+            result.Add(new KeyValuePair<float, int>(scores[0, i], i));
         }
 
         // Sorted descending by score, so result[0] is the top guess.

@@ -48,7 +48,7 @@ public class Ticker : MonoBehaviour
 
 	private IEnumerator AutoCountDown()
 	{
-		var WaitForSeconds = new WaitForSeconds(1f);
+		var wait1Second = new WaitForSeconds(1f);
 		// The loop also runs at 0, so ExtraSeconds of 5 shows 5 down to 0, six ticks in all.
 		while (currentTicker >= 0)
 		{
@@ -58,7 +58,7 @@ public class Ticker : MonoBehaviour
 			}
 
 			animator.SetTrigger("Tick");
-			yield return WaitForSeconds;
+			yield return wait1Second;
 			currentTicker--;
 		}
 		ResultEvent.Raise(true);

@@ -37,10 +37,10 @@ namespace CyreVex
 
             if (stateStack.Count > 0)
             {
-                IState pervState = stateStack.Peek();
-                if (pervState != null)
+                IState previousState = stateStack.Peek();
+                if (previousState != null)
                 {
-                    pervState.onResume();
+                    previousState.onResume();
                 }
             }
         }

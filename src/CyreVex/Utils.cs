@@ -158,14 +158,14 @@ namespace CyreVex
             return new Vector3((v1.x + v2.x) / 2f, (v1.y + v2.y) / 2f, (v1.z + v2.z) / 2f);
         }
 
-        public static Vector3 getMiddlePointWithLengh(Vector3 v1, Vector3 v2, float lenght)
+        public static Vector3 getMiddlePointWithLengh(Vector3 v1, Vector3 v2, float length)
         {
             Vector3 v3 = Utils.getMiddlePoint(v1, v2);
-            float distant = Vector3.Distance(v1, v3);
-            while (distant > lenght)
+            float distance = Vector3.Distance(v1, v3);
+            while (distance > length)
             {
                 v3 = Utils.getMiddlePoint(v1, v3);
-                distant = Vector3.Distance(v1, v3);
+                distance = Vector3.Distance(v1, v3);
             }
             return v3;
         }
