@@ -42,10 +42,10 @@ public class BootTests
         return answer;
     }
 
-    // ---- one test per job ----------------------------------------------------------------------------------------
+    // ---- the player's paths --------------------------------------------------------------------------------------
 
     [Fact]
-    public void J1_FirstPlayEndsOnTheIntroAndALaterPlayOnTheBannerAndMainMenu()
+    public void FirstPlayEndsOnTheIntroAndALaterPlayOnTheBannerAndMainMenu()
     {
         using (var game = new Game())
         {
@@ -76,7 +76,7 @@ public class BootTests
     }
 
     [Fact]
-    public void J2_OfflineBootReadsDataBinAndRetriesTheEpisodeAfterTheErrorIsClosed()
+    public void OfflineBootReadsDataBinAndRetriesTheEpisodeAfterTheErrorIsClosed()
     {
         using (var game = new Game(online: false))
         {
@@ -95,7 +95,7 @@ public class BootTests
     }
 
     [Fact]
-    public void J3_ThePlayerIdIsStoredAtBootAndOnRegainedFocusAfterAnOfflineBootWithTheConfigAskedAgain()
+    public void ThePlayerIdIsStoredAtBootAndOnRegainedFocusAfterAnOfflineBootWithTheConfigAskedAgain()
     {
         using (var game = new Game().Boot())
         {
@@ -124,7 +124,7 @@ public class BootTests
     }
 
     [Fact]
-    public void J4_EventsReachTheServerInOrderAndAQueueSavedOnPauseIsSentAfterTheNextStart()
+    public void EventsReachTheServerInOrderAndAQueueSavedOnPauseIsSentAfterTheNextStart()
     {
         using (var game = new Game().Boot())
         {
@@ -152,7 +152,7 @@ public class BootTests
     }
 
     [Fact]
-    public void J5_ANewerServerBuildShowsTheUpdatePopupAndUpdateOpensTheStore()
+    public void ANewerServerBuildShowsTheUpdatePopupAndUpdateOpensTheStore()
     {
         using (var game = new Game())
         {
@@ -166,7 +166,7 @@ public class BootTests
     }
 
     [Fact]
-    public void J29_LeaderboardSavesAndListsScoresAndAnswersNullOfflineOrOnError()
+    public void LeaderboardSavesAndListsScoresAndAnswersNullOfflineOrOnError()
     {
         using (var game = new Game().Boot())
         {

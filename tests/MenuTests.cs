@@ -27,10 +27,10 @@ public class MenuTests
         Engine.Step();
     }
 
-    // ---- one test per job ------------------------------------------------------------------------------------
+    // ---- the player's paths ----------------------------------------------------------------------------------
 
     [Fact]
-    public void J13_HeartsRefillWhileAwayCountDownAndTheRewardedVideoAddsOne()
+    public void HeartsRefillWhileAwayCountDownAndTheRewardedVideoAddsOne()
     {
         using (var game = new Game().Boot())
         {
@@ -62,7 +62,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J16_AReachedTargetUnlocksAColourTheListShowsProgressAndChoosingFillsThePicker()
+    public void AReachedTargetUnlocksAColourTheListShowsProgressAndChoosingFillsThePicker()
     {
         using (var game = new Game().Boot())
         {
@@ -98,7 +98,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J17_ANewDayMovesTheMarkToNextNoonCountsTheDayAndUnlocksTheDailyColour()
+    public void ANewDayMovesTheMarkToNextNoonCountsTheDayAndUnlocksTheDailyColour()
     {
         using (var game = new Game().Boot())
         {
@@ -120,7 +120,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J18_ANewLanguageRebuildsTheUIDiscordOpensAndSoundSettingsReachTheMixerAndAreSaved()
+    public void ANewLanguageRebuildsTheUIDiscordOpensAndSoundSettingsReachTheMixerAndAreSaved()
     {
         using (var game = new Game().Boot())
         {
@@ -156,7 +156,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J28_APauseSchedulesTheFullHeartsAndDailyRemindersAndAResumeClearsThem()
+    public void APauseSchedulesTheFullHeartsAndDailyRemindersAndAResumeClearsThem()
     {
         using (var game = new Game().Boot())
         {
@@ -184,7 +184,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J30_PauseGoesToTheLevelSelectOverTheMainMenuAndTheNamePopupSavesOnlyAName()
+    public void PauseGoesToTheLevelSelectOverTheMainMenuAndTheNamePopupSavesOnlyAName()
     {
         using (var game = new Game().Boot())
         {
@@ -209,7 +209,7 @@ public class MenuTests
         }
     }
 
-    // ---- rules, branches and error paths the jobs rest on ---------------------------------------------------------
+    // ---- the rules these rest on ----------------------------------------------------------------------------------
 
     [Fact]
     public void HeartTextsAndIconsFollowTheCountTheCapAndVip()

@@ -1,5 +1,5 @@
-// The end of a round and what hangs off it: result screen (J11), cinematics (J12), level select (J14), replay popup
-// (J15), share (J23), rate (J24); then ResultMenu's level branches, the level cells' locked states, the skip and the
+// The end of a round and what hangs off it: result screen, cinematics, level select, replay popup,
+// share, rate; then ResultMenu's level branches, the level cells' locked states, the skip and the
 // rate popup's star counts.
 using System;
 using System.IO;
@@ -99,9 +99,9 @@ public class ResultTests
 
     static bool Lit(RateStar s) => s.img.color == s.activeColor;
 
-    // ---- one test per job -------------------------------------------------------------------------------------
+    // ---- the player's paths -----------------------------------------------------------------------------------
     [Fact]
-    public void J11_TheResultShowsTheDrawingAPhraseUnlocksTheNextLevelAndNextStartsIt()
+    public void TheResultShowsTheDrawingAPhraseUnlocksTheNextLevelAndNextStartsIt()
     {
         using (var game = new Game().Boot())
         {
@@ -124,7 +124,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void J12_ALevelWithACinematicPlaysItThenTheResultAndCountsTheStory()
+    public void ALevelWithACinematicPlaysItThenTheResultAndCountsTheStory()
     {
         using (var game = BootAt(2))                                             // level 3, "apple"
         {
@@ -142,7 +142,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void J14_LevelSelectShowsLocksAndDrawingsAndADrawnLevelOpensTheReplayElseTheLevelStarts()
+    public void LevelSelectShowsLocksAndDrawingsAndADrawnLevelOpensTheReplayElseTheLevelStarts()
     {
         using (var game = BootAt(4))
         {
@@ -171,7 +171,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void J15_TheReplayPopupShowsTheSavedDrawingRedrawsItsStrokesAndRedrawStartsTheLevel()
+    public void TheReplayPopupShowsTheSavedDrawingRedrawsItsStrokesAndRedrawStartsTheLevel()
     {
         using (var game = new Game().Boot())
         {
@@ -223,7 +223,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void J23_ShareOnTheResultOpensTheShareCardWritesTheImageAndRaisesShare()
+    public void ShareOnTheResultOpensTheShareCardWritesTheImageAndRaisesShare()
     {
         using (var game = new Game().Boot())
         {
@@ -245,7 +245,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void J24_TheRatePopupAtLevelNineLightsTheStarsAndFiveStarsOpenTheStore()
+    public void TheRatePopupAtLevelNineLightsTheStarsAndFiveStarsOpenTheStore()
     {
         using (var game = BootAt(8))
         {
@@ -261,7 +261,7 @@ public class ResultTests
         }
     }
 
-    // ---- rules, branches and error paths ----------------------------------------------------------------------
+    // ---- the rules these rest on ------------------------------------------------------------------------------
     [Fact]
     public void NextAtTheLastLevelSaysComingSoonAndWithoutHeartsOpensTheHeartsPopup()
     {

@@ -1,4 +1,4 @@
-// Playing a round (J6-J10): Play, the character's dialog and tutorial, drawing and recognition, erase and colour, the
+// Playing a round: Play, the character's dialog and tutorial, drawing and recognition, erase and colour, the
 // end of a round; then the rules they rest on: the captured square, DrawingModule's bounds after an erase, the last
 // catalog class, the prediction dialog's texts and the Ticker.
 using System;
@@ -83,10 +83,10 @@ public class RoundTests
     static string Prediction => Game.Find<PredictionDialog>().predictionText.text;
     static string Text(string id) => Localization.GetTextWithID(id);
 
-    // ---- jobs -------------------------------------------------------------------------------------------------------
+    // ---- the player's paths -----------------------------------------------------------------------------------------
 
     [Fact]
-    public void J6_PlaySpendsAHeartAndStartsTheLevelOrAsksForHearts()
+    public void PlaySpendsAHeartAndStartsTheLevelOrAsksForHearts()
     {
         using (var game = new Game().Boot())
         {
@@ -111,7 +111,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void J7_TheDialogTypesOutATapOpensTheDrawMenuAndLevelOnesTutorialIsSaved()
+    public void TheDialogTypesOutATapOpensTheDrawMenuAndLevelOnesTutorialIsSaved()
     {
         using (var game = new Game().Boot())
         {
@@ -137,7 +137,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void J8_StrokesAreLinesAndTheLevelsItemIsRecognisedWhereAnotherIsNot()
+    public void StrokesAreLinesAndTheLevelsItemIsRecognisedWhereAnotherIsNot()
     {
         using (var game = new Game().Boot())
         {
@@ -161,7 +161,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void J9_EraseTakesTheLastStrokeAndAPickedColourDrawsTheNext()
+    public void EraseTakesTheLastStrokeAndAPickedColourDrawsTheNext()
     {
         using (var game = new Game().Boot())
         {
@@ -187,7 +187,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void J10_AfterTheGuessTheTickerWaitsForTheFingerThenSavesTheDrawingAndShowsTheResult()
+    public void AfterTheGuessTheTickerWaitsForTheFingerThenSavesTheDrawingAndShowsTheResult()
     {
         using (var game = new Game().Boot())
         {

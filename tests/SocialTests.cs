@@ -39,10 +39,10 @@ public class SocialTests
         Engine.Run(0.5f);
     }
 
-    // ---- one test per job -----------------------------------------------------------------------------------------
+    // ---- the player's paths ---------------------------------------------------------------------------------------
 
     [Fact]
-    public void J19_LoginGivesHeartsNameAndSyncLogoutSavesAndForgetsACancelChangesNothing()
+    public void LoginGivesHeartsNameAndSyncLogoutSavesAndForgetsACancelChangesNothing()
     {
         using (var game = new Game().Boot())
         {
@@ -81,7 +81,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J20_InvitedFriendsAreRewardedOnceEachAndCountTowardsInviteColours()
+    public void InvitedFriendsAreRewardedOnceEachAndCountTowardsInviteColours()
     {
         using (var game = new Game().Boot())
         {
@@ -103,7 +103,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J21_AConflictShowsBothSidesChoosingTheServerReplacesLocalAndFocusLossSaves()
+    public void AConflictShowsBothSidesChoosingTheServerReplacesLocalAndFocusLossSaves()
     {
         using (var game = new Game().Boot())
         {
@@ -139,7 +139,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J22_HeartsGoToFriendsOnceADayAndACollectedGiftAddsAHeart()
+    public void HeartsGoToFriendsOnceADayAndACollectedGiftAddsAHeart()
     {
         using (var game = new Game().Boot())
         {
@@ -174,7 +174,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J25_SubscriptionShowsTheStorePriceAnUnpaidStartFailsAndAVipGetsTheCapAndNoAds()
+    public void SubscriptionShowsTheStorePriceAnUnpaidStartFailsAndAVipGetsTheCapAndNoAds()
     {
         using (var game = new Game())
         {
@@ -208,7 +208,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J26_BannerShowsAfterBootTheRewardedButtonAddsAHeartAndTheHintFollowsTheVideo()
+    public void BannerShowsAfterBootTheRewardedButtonAddsAHeartAndTheHintFollowsTheVideo()
     {
         using (var game = new Game().Boot())
         {
@@ -242,7 +242,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J27_ThePushTokenIsRegisteredAndAMessageShowsInTheNotifier()
+    public void ThePushTokenIsRegisteredAndAMessageShowsInTheNotifier()
     {
         using (var game = new Game().Boot())
         {
@@ -257,7 +257,7 @@ public class SocialTests
         }
     }
 
-    // ---- rules, branches and error paths ------------------------------------------------------------------------------
+    // ---- the rules these rest on --------------------------------------------------------------------------------------
 
     [Fact]
     public void TheFirstLoginRewardAndEachInvitedFriendAreRewardedOnlyOnce()
